@@ -1,0 +1,9 @@
+namespace Pelranix.BelteDex.parts
+{
+    /// <summary>
+    /// Empty class with no members.
+    /// </summary>
+    class BelteDexHomePage
+    {
+    }
+}
