@@ -29,4 +29,20 @@ namespace SHDocVw
         OLECMDEXECOPT_SHOWHELP = 3,
     }
 
+    [ComImport , TypeIdentifier() , Guid("0002DF05-0000-0000-C000-000000000046")]
+    public interface IWebBrowserApp : SHDocVw.IWebBrowser
+    {
+    }
+
+    [ComImport , TypeIdentifier() , Guid("EAB22AC1-30C1-11CF-A7EB-0000C05BAE0B")]
+    public interface IWebBrowser
+    {
+    }
+
+    [TypeIdentifier("eab22ac0-30c1-11cf-a7eb-0000c05bae0b", "SHDocVw.OLECMDID")]
+    public enum OLECMDID
+    {
+        OLECMDID_OPTICAL_ZOOM = 63,
+    }
+
 }

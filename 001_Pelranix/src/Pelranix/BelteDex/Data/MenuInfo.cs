@@ -34,6 +34,7 @@ namespace Pelranix.BelteDex.Data
             FavoritesDelFile = 13,
             FavoritesEX = 14,
             BrowserHomePage = 15,
+            HomePage = 16,
 
             Exit = 21,
 
@@ -52,6 +53,7 @@ namespace Pelranix.BelteDex.Data
             BrowserPageRight = 59,
             PelranixScan = 60,
             BrowserZoom = 61,
+            MenuSeparate = 99,
 
         }
 
@@ -64,6 +66,7 @@ namespace Pelranix.BelteDex.Data
         public enum NextAction
         {
             None = 0,
+            Invalid = None,
             GoTopMenu = 1,
             SelectIndex0 = 2,
         }
@@ -81,6 +84,7 @@ namespace Pelranix.BelteDex.Data
             SubmenuReturn,
             FavoritesAddFileMenu,
             FavoritesDelFileMenu,
+            MenuSeparate,
         }
 
         private string name = "";

@@ -122,6 +122,12 @@ namespace Pelranix.BelteDex.parts
         public static string GetFavoritesPath()
         {
             string path = Environment.GetFolderPath(Environment.SpecialFolder.Favorites);
+            // Where the system has no Favorites folder, the one in the user's profile is used, as
+            // on Windows.
+            if (path == "")
+            {
+                path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Favorites");
+            }
             return path;
         }
 
