@@ -1,0 +1,157 @@
+// Part of the renderer stand-in (see WebBrowser.cs). Lib.Harmony bridges the members that Mono's
+// WinForms never passes to an engine: WebBrowser.DocumentStream, HtmlElement.Focus,
+// HtmlElement.InvokeMember, WebBrowserBase.ActiveXInstance (for ExecWB's optical zoom) and
+// WebBrowser.Print (to a stand-in printer that writes the page's text to BelteDexPrint.txt beside
+// the exe). It also makes HtmlElement.OffsetParent null where the engine's is, as on Windows;
+// Mono wraps the null, so a walk up the offset parents never ends.
+namespace Mono.WebKit
+{
+    using System;
+    using System.IO;
+    using System.Reflection;
+    using System.Runtime.Remoting;
+    using System.Runtime.Remoting.Messaging;
+    using System.Runtime.Remoting.Proxies;
+    using System.Windows.Forms;
+    using HarmonyLib;
+
+    internal static class Bridge
+    {
+        private const int OLECMDID_OPTICAL_ZOOM = 63;
+
+        public const string PRINT_FILE = "BelteDexPrint.txt";
+
+        private static readonly FieldInfo webHost = typeof(WebBrowserBase).GetField("webHost", BindingFlags.NonPublic | BindingFlags.Instance);
+        private static readonly FieldInfo element = typeof(HtmlElement).GetField("element", BindingFlags.NonPublic | BindingFlags.Instance);
+
+        public static void Apply()
+        {
+            Harmony harmony = new Harmony("mono-webkit");
+            Prefix(harmony, typeof(System.Windows.Forms.WebBrowser).GetProperty("DocumentStream").GetGetMethod(), "DocumentStream");
+            Prefix(harmony, typeof(HtmlElement).GetMethod("Focus"), "Focus");
+            Prefix(harmony, typeof(HtmlElement).GetMethod("InvokeMember", new[] { typeof(string) }), "InvokeMember");
+            Prefix(harmony, typeof(WebBrowserBase).GetProperty("ActiveXInstance").GetGetMethod(), "ActiveXInstance");
+            Prefix(harmony, typeof(System.Windows.Forms.WebBrowser).GetMethod("Print"), "Print");
+            Prefix(harmony, typeof(HtmlElement).GetProperty("OffsetParent").GetGetMethod(), "OffsetParent");
+        }
+
+        private static void Prefix(Harmony harmony, MethodBase original, string prefix)
+        {
+            harmony.Patch(original, new HarmonyMethod(typeof(Bridge).GetMethod(prefix, BindingFlags.NonPublic | BindingFlags.Static)));
+        }
+
+        private static WebBrowser Engine(object control)
+        {
+            return webHost.GetValue(control) as WebBrowser;
+        }
+
+        private static bool DocumentStream(System.Windows.Forms.WebBrowser __instance, ref Stream __result)
+        {
+            WebBrowser engine = Engine(__instance);
+            __result = engine == null || engine.Page == null ? null : new MemoryStream(engine.Page.Bytes);
+            return false;
+        }
+
+        private static bool Focus(HtmlElement __instance)
+        {
+            Element target = element.GetValue(__instance) as Element;
+            if (target == null)
+            {
+                return true;
+            }
+            target.Focus();
+            return false;
+        }
+
+        private static bool InvokeMember(HtmlElement __instance, string methodName, ref object __result)
+        {
+            Element target = element.GetValue(__instance) as Element;
+            if (target == null)
+            {
+                return true;
+            }
+            switch (methodName.ToLowerInvariant())
+            {
+            case "click":
+                target.DoClick();
+                break;
+            case "focus":
+                target.Focus();
+                break;
+            case "blur":
+                target.Blur();
+                break;
+            case "submit":
+                target.Submit(target.node);
+                break;
+            }
+            __result = null;
+            return false;
+        }
+
+        private static bool ActiveXInstance(WebBrowserBase __instance, ref object __result)
+        {
+            WebBrowser engine = Engine(__instance);
+            if (engine == null)
+            {
+                return true;
+            }
+            __result = new ActiveX(engine).GetTransparentProxy();
+            return false;
+        }
+
+        private static bool Print(System.Windows.Forms.WebBrowser __instance)
+        {
+            WebBrowser engine = Engine(__instance);
+            if (engine == null)
+            {
+                return true;
+            }
+            File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, PRINT_FILE), engine.Text);
+            return false;
+        }
+
+        private static bool OffsetParent(HtmlElement __instance, ref HtmlElement __result)
+        {
+            Element target = element.GetValue(__instance) as Element;
+            if (target == null || target.OffsetParent != null)
+            {
+                return true;
+            }
+            __result = null;
+            return false;
+        }
+
+        /// <summary>
+        /// What ActiveXInstance gives: it can be cast to SHDocVw.IWebBrowser2, and its ExecWB sets
+        /// the engine's zoom for OLECMDID_OPTICAL_ZOOM.
+        /// </summary>
+        private class ActiveX : RealProxy, IRemotingTypeInfo
+        {
+            private readonly WebBrowser engine;
+
+            public ActiveX(WebBrowser engine)
+                : base(typeof(MarshalByRefObject))
+            {
+                this.engine = engine;
+            }
+
+            public string TypeName { get; set; }
+
+            public bool CanCastTo(Type fromType, object o)
+            {
+                return fromType.FullName == "SHDocVw.IWebBrowser2";
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                IMethodCallMessage call = (IMethodCallMessage)msg;
+                if (call.MethodName == "ExecWB" && Convert.ToInt32(call.Args[0]) == OLECMDID_OPTICAL_ZOOM)
+                {
+                    engine.Zoom = Convert.ToInt32(call.Args[2]);
+                }
+                return new ReturnMessage(null, call.Args, call.ArgCount, call.LogicalCallContext, call);
+            }
+        }
+    }
+}
