@@ -12,7 +12,6 @@ namespace Mono.WebKit
     using System.Net;
     using System.Text;
     using System.Text.RegularExpressions;
-    using System.Threading;
     using System.Windows.Forms;
     using Mono.WebBrowser;
     using Mono.WebBrowser.DOM;
@@ -28,7 +27,7 @@ namespace Mono.WebKit
 
         private readonly List<string> history = new List<string>();
         private int index = -1;
-        private SynchronizationContext context;
+        private Control host;
         private PageView view;
         private Size viewSize = new Size(100, 100);
         private int zoom = 100;
@@ -93,19 +92,19 @@ namespace Mono.WebKit
 
         /// <summary>
         /// Mono calls this inside the WebBrowser's constructor, with the control's window. The
-        /// page view goes into that control.
+        /// page view goes into that control, and the page events are posted to its thread.
         /// </summary>
         public bool Load(IntPtr handle, int width, int height)
         {
-            context = SynchronizationContext.Current ?? new WindowsFormsSynchronizationContext();
             viewSize = new Size(width, height);
-            Control host = Control.FromHandle(handle);
-            if (host != null)
+            host = Control.FromHandle(handle);
+            if (host == null)
             {
-                view = new PageView(this);
-                view.Dock = DockStyle.Fill;
-                host.Controls.Add(view);
+                return false;
             }
+            view = new PageView(this);
+            view.Dock = DockStyle.Fill;
+            host.Controls.Add(view);
             return true;
         }
 
@@ -242,7 +241,7 @@ namespace Mono.WebKit
                     + WebUtility.HtmlEncode(url) + "</p><p>" + WebUtility.HtmlEncode(e.Message) + "</p></body></html>";
                 Page = new Document(this, url, Encoding.UTF8.GetBytes(message), "utf-8");
             }
-            context.Post(delegate
+            host.BeginInvoke((MethodInvoker)delegate
             {
                 if (LoadStarted != null)
                 {
@@ -256,7 +255,7 @@ namespace Mono.WebKit
                 {
                     LoadFinished(this, new LoadFinishedEventArgs(url));
                 }
-            }, null);
+            });
         }
 
         private Document Fetch(string url)

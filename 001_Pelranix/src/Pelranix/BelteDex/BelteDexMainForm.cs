@@ -300,7 +300,7 @@ namespace Pelranix.BelteDex
             bool inbold = BelteDexConfig.GetConfigBoolean("InitParam.Bold", DEFAULT_BOLD);
             SetBold(inbold);
 
-            this.homePage = "http://www.yahoo.co.jp/";
+            this.homePage = BelteDexConfig.GetConfigString("InitParam.HomePage", "http://www.yahoo.co.jp/");
             this.textUrl.Text = this.homePage;
 
             this.scrollWideVertical = BelteDexConfig.GetConfigInt("InitParam.scrollWideVertical", DEFAULT_SCROLLWIDE_V);
@@ -422,9 +422,8 @@ namespace Pelranix.BelteDex
             //JavaScriptのデバッグメッセージを表示しない。
             this.webBrowser1.ScriptErrorsSuppressed = true; //JavaScriptのデバッグメッセージd非表示にする
 
-            // An empty home page falls back to showing the top menu. LoadConfig always sets a
-            // non-empty address, so in practice the browser navigates first and the menu appears
-            // on DocumentCompleted.
+            // An empty home page falls back to showing the top menu. Otherwise the browser
+            // navigates first and the menu appears on DocumentCompleted.
             if (this.homePage != null && this.homePage != "")
             {
                 // ホームページの表示
@@ -451,6 +450,8 @@ namespace Pelranix.BelteDex
         /// <param name="e"></param>
         private void BelteDexMainForm_FormClosed(object sender, FormClosedEventArgs e)
         {
+            this.iERegKey.KeyDelete();
+
             // Shared memory was never opened or is already finished, so no end notice is sent and
             // nothing is released twice.
             if (!IsComnMemInitCompleted)
@@ -597,11 +598,12 @@ namespace Pelranix.BelteDex
             // 文書読み込み完了時の処理
             webBrowserDocumentLoadedSet();
 
-            // The saved zoom rate is applied only once, on the first page. After that the optical
+            // The saved zoom rate, when it is not the default, is applied only once, on the first
+            // page. Its size string ("125%") is compared, not its style. After that the optical
             // zoom set through ExecWB stays on the control across navigations.
             if (!this.isLoadedZoom)
             {
-                if (beltedexzoom.GetStyleString() != beltedexzoom.GetDefaultZoomString())
+                if (beltedexzoom.GetSizeString() != beltedexzoom.GetDefaultZoomString())
                 {
                     webBrowserZoom(beltedexzoom.GetCurZoomRateInt());
                 }
@@ -1882,8 +1884,8 @@ namespace Pelranix.BelteDex
                 {
                     return;
                 }
-                // The current page address is written to the config as the home page. LoadConfig
-                // does not read that key back and sets its own address.
+                // The current page address is written to the config as the home page, which
+                // LoadConfig reads at the next start.
                 beltedexfontsize.ExchangeConfigValue("InitParam.HomePage", this.webBrowser1.Document.Url.ToString());
                 return;
             default:

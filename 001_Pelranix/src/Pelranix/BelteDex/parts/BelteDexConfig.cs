@@ -18,11 +18,10 @@ namespace Pelranix.BelteDex.parts
         public static string GetConfigString(string key, string defaultValue)
         {
             string returnvalue = defaultValue;
-            // AppSettings returns null for missing keys, so this catch does not fire; a missing
-            // key yields null, not defaultValue.
+            // AppSettings returns null for a missing key, which gives defaultValue.
             try
             {
-                returnvalue = GetConfigString(key);
+                returnvalue = GetConfigString(key) ?? defaultValue;
             }
             catch(KeyNotFoundException) { }
             return returnvalue;

@@ -188,13 +188,11 @@ namespace Pelranix.BelteDex.parts
         }
 
         /// <summary>
-        /// Updates the in-memory AppSettings first, then rewrites the assembly's .config file so
-        /// the value survives a restart.
+        /// Rewrites the assembly's .config file so the value survives a restart, then reloads the
+        /// in-memory AppSettings, which cannot be set directly.
         /// </summary>
         public void ExchangeConfigValue(string key, string value)
         {
-            ConfigurationManager.AppSettings.Set(key, value);
-
             System.Reflection.Assembly asm = System.Reflection.Assembly.GetExecutingAssembly();
             string fn = asm.Location + ".config";
 
@@ -214,6 +212,7 @@ namespace Pelranix.BelteDex.parts
                 }
             }
             xdoc.Save(fn);
+            ConfigurationManager.RefreshSection("appSettings");
         }
     }
 }

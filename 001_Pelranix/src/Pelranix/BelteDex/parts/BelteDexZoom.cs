@@ -193,13 +193,11 @@ namespace Pelranix.BelteDex.parts
         }
 
         /// <summary>
-        /// Updates in-memory settings and the assembly's .config file. Only an existing &lt;add&gt;
+        /// Updates the assembly's .config file, then reloads the in-memory settings from it. Only an existing &lt;add&gt;
         /// key is changed.
         /// </summary>
         public void ExchangeConfigValue(string key, string value)
         {
-            ConfigurationManager.AppSettings.Set(key, value);
-
             System.Reflection.Assembly asm = System.Reflection.Assembly.GetExecutingAssembly();
             string fn = asm.Location + ".config";
 
@@ -217,6 +215,7 @@ namespace Pelranix.BelteDex.parts
                 }
             }
             xdoc.Save(fn);
+            ConfigurationManager.RefreshSection("appSettings");
         }
     }
 }
