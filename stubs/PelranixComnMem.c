@@ -26,7 +26,7 @@
 #define RESULT_READWAIT 2
 
 #define DEFAULT_SIZE 65536
-#define MAX_HANDLES 64
+#define MAX_HANDLES 256
 #define AREA_MAGIC 0x50434d31u
 
 typedef struct {
@@ -40,13 +40,13 @@ typedef struct {
 typedef struct {
     int used;
     area_t *area;
-    size_t mapped;
     int side;
     int readSize;
     int writeSize;
 } handle_t;
 
 static handle_t handles[MAX_HANDLES];
+static int next_handle;
 static pthread_mutex_t handles_lock = PTHREAD_MUTEX_INITIALIZER;
 static int initialized;
 
@@ -210,16 +210,21 @@ int PelranixMemCreateEx(const char *id, int memSize1, int memSize2)
         return -1;
     }
 
+    /* A released handle is not given out again soon, so a thread still polling it fails
+     * instead of reading another channel. */
     pthread_mutex_lock(&handles_lock);
-    for (h = 0; h < MAX_HANDLES && handles[h].used; h++) {
+    for (h = 0; h < MAX_HANDLES && handles[(next_handle + h) % MAX_HANDLES].used; h++) {
     }
     if (h < MAX_HANDLES) {
+        h = (next_handle + h) % MAX_HANDLES;
+        next_handle = h + 1;
         handles[h].used = 1;
         handles[h].area = area;
-        handles[h].mapped = mapped;
         handles[h].side = side;
         handles[h].readSize = readSize;
         handles[h].writeSize = writeSize;
+    } else {
+        h = MAX_HANDLES;
     }
     pthread_mutex_unlock(&handles_lock);
     if (h == MAX_HANDLES) {
@@ -250,7 +255,7 @@ int PelranixMemRelease(int handler)
         handle->area->owner[handle->side] = 0;
         pthread_mutex_unlock(&handle->area->lock);
     }
-    munmap(handle->area, handle->mapped);
+    /* The area stays mapped: a thread may still be inside a call with this handle. */
     handle->used = 0;
     pthread_mutex_unlock(&handles_lock);
     return 1;

@@ -2,7 +2,9 @@
  * Stand-in for user32.dll over X11 (Xlib), with only the functions BelteDexMainForm,
  * BelteDexCurWin and BelteDexProcess import. Built with gcc into libuser32.so, which Mono loads
  * from the exe's folder. Under Mono a window handle is an X11 window id, and a form's handle is
- * its client window, whose top-level window (the one carrying the title) is a child of the root.
+ * its client window inside its top-level window, the one that carries the title. A top-level
+ * window is a child of the root, or, where a window manager frames it, the window in the frame
+ * that has WM_STATE.
  *
  * SetLayeredWindowAttributes only reports success: colour-key transparency needs a compositor,
  * which X11 does not have here.
@@ -52,12 +54,26 @@ static void ignore_errors_end(Display *d)
     XSetErrorHandler(previous_handler);
 }
 
-/* The child of the root that holds the window: its top-level window. */
+static int has_wm_state(Display *d, Window w)
+{
+    Atom type;
+    int format;
+    unsigned long items, after;
+    unsigned char *value = NULL;
+    Atom wmState = XInternAtom(d, "WM_STATE", False);
+    XGetWindowProperty(d, w, wmState, 0, 0, False, AnyPropertyType, &type, &format, &items, &after, &value);
+    if (value != NULL) {
+        XFree(value);
+    }
+    return type == wmState;
+}
+
+/* The top-level window that holds the window. */
 static Window top_level(Display *d, Window w)
 {
     Window root, parent, *children;
     unsigned int count;
-    while (XQueryTree(d, w, &root, &parent, &children, &count)) {
+    while (!has_wm_state(d, w) && XQueryTree(d, w, &root, &parent, &children, &count)) {
         if (children != NULL) {
             XFree(children);
         }
@@ -67,6 +83,31 @@ static Window top_level(Display *d, Window w)
         w = parent;
     }
     return w;
+}
+
+/* The top-level window in a child of the root: the child itself, or the framed window in it. */
+static Window client_of(Display *d, Window w)
+{
+    Window root, parent, *children = NULL;
+    unsigned int count = 0;
+    Window found = 0;
+    unsigned int i;
+    if (has_wm_state(d, w)) {
+        return w;
+    }
+    if (XQueryTree(d, w, &root, &parent, &children, &count)) {
+        for (i = 0; i < count && found == 0; i++) {
+            found = has_wm_state(d, children[i]) ? children[i] : 0;
+        }
+        for (i = 0; i < count && found == 0; i++) {
+            Window inner = client_of(d, children[i]);
+            found = has_wm_state(d, inner) ? inner : 0;
+        }
+    }
+    if (children != NULL) {
+        XFree(children);
+    }
+    return found != 0 ? found : w;
 }
 
 /* The window's title in UTF-8 (_NET_WM_NAME, else WM_NAME), to be freed with free(); NULL if none. */
@@ -147,24 +188,25 @@ intptr_t FindWindowExW(intptr_t hWndParent, intptr_t hWndChildAfter, intptr_t lp
     if (d == NULL) {
         return 0;
     }
-    if (!XQueryTree(d, hWndParent != 0 ? (Window)hWndParent : DefaultRootWindow(d), &root, &parent,
-                    &children, &count)) {
-        return 0;
-    }
-    /* XQueryTree lists the children from the bottom of the stack up. */
-    i = (int)count - 1;
-    if (hWndChildAfter != 0) {
-        while (i >= 0 && children[i] != (Window)hWndChildAfter) {
+    ignore_errors_begin();
+    if (XQueryTree(d, hWndParent != 0 ? (Window)hWndParent : DefaultRootWindow(d), &root, &parent,
+                   &children, &count)) {
+        /* XQueryTree lists the children from the bottom of the stack up. */
+        i = (int)count - 1;
+        if (hWndChildAfter != 0) {
+            while (i >= 0 && client_of(d, children[i]) != (Window)hWndChildAfter) {
+                i--;
+            }
             i--;
         }
-        i--;
-    }
-    if (i >= 0) {
-        found = (intptr_t)children[i];
+        if (i >= 0) {
+            found = (intptr_t)client_of(d, children[i]);
+        }
     }
     if (children != NULL) {
         XFree(children);
     }
+    ignore_errors_end(d);
     return found;
 }
 

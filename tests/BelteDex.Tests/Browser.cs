@@ -2,6 +2,7 @@ namespace BelteDex.Tests
 {
     using System;
     using System.Collections.Generic;
+    using System.Diagnostics;
     using System.IO;
     using System.Linq;
     using System.Threading;
@@ -13,9 +14,9 @@ namespace BelteDex.Tests
     using Xunit;
 
     /// <summary>
-    /// Runs BelteDexMainForm on a UI thread of its own, as Program.Main does, and plays the input
-    /// program on the other side of both channels: requests are recorded and answered, and
-    /// commands are sent the way the input program sends them.
+    /// Shows BelteDexMainForm on the tests' UI thread, and plays the input program on the other
+    /// side of both channels: requests are recorded and answered, and commands are sent the way
+    /// the input program sends them.
     /// </summary>
     public sealed class Browser : IDisposable
     {
@@ -30,11 +31,32 @@ namespace BelteDex.Tests
         public readonly Channel Requests = new Channel(BrowserToPelranix.MEMORY_ID);
         public readonly Channel Commands = new Channel(PelranixToBrowser.MEMORY_ID);
         private readonly List<string> received = new List<string>();
-        private readonly Thread ui;
+        private static readonly Control dispatcher = StartUiThread();
         private readonly Thread server;
         private volatile bool stopping;
 
         public BelteDexMainForm Form { get; private set; }
+
+        /// <summary>
+        /// One UI thread with a message loop serves every form of the test run.
+        /// </summary>
+        private static Control StartUiThread()
+        {
+            Control control = null;
+            ManualResetEvent ready = new ManualResetEvent(false);
+            Thread ui = new Thread(() =>
+            {
+                control = new Control();
+                control.CreateControl();
+                ready.Set();
+                Application.Run();
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.IsBackground = true;
+            ui.Start();
+            ready.WaitOne();
+            return control;
+        }
 
         static Browser()
         {
@@ -43,26 +65,42 @@ namespace BelteDex.Tests
             Directory.CreateDirectory(Pages);
         }
 
+        public static void RestoreSettings()
+        {
+            File.WriteAllText(Settings, settingsText);
+        }
+
+        /// <summary>
+        /// A value in the settings file that the form's choices rewrite.
+        /// </summary>
+        public static string Setting(string key)
+        {
+            System.Xml.XmlDocument settings = new System.Xml.XmlDocument();
+            settings.Load(Settings);
+            return settings.SelectSingleNode("//appSettings/add[@key='" + key + "']/@value").Value;
+        }
+
         public Browser()
         {
             Assert.True(Requests.Initialize());
             Assert.True(Commands.Initialize());
+            // Some choices keep the browser busy for a second before it answers.
+            Commands.ReadRetryCount = 50;
             server = new Thread(Serve);
             server.IsBackground = true;
             server.Start();
 
             ManualResetEvent shown = new ManualResetEvent(false);
-            ui = new Thread(() =>
+            dispatcher.Invoke((MethodInvoker)delegate
             {
                 Form = new BelteDexMainForm();
                 Form.Shown += (sender, e) => shown.Set();
-                Application.Run(Form);
+                Form.Show();
             });
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.IsBackground = true;
-            ui.Start();
             Assert.True(shown.WaitOne(30000), "the window did not open");
             WaitFor(() => Received.Any(r => r.StartsWith("StartBrowser(")));
+            // The home page has loaded.
+            WaitFor(() => Address != "");
         }
 
         /// <summary>
@@ -107,6 +145,11 @@ namespace BelteDex.Tests
         public T Ui<T>(Func<T> read)
         {
             return (T)Form.Invoke(read);
+        }
+
+        public void Ui(Action act)
+        {
+            Form.Invoke(act);
         }
 
         public WebBrowser Web
@@ -203,22 +246,66 @@ namespace BelteDex.Tests
 
         public void Dispose()
         {
-            if (Form.IsHandleCreated && !Form.IsDisposed)
+            try
             {
-                Ui(() =>
+                dispatcher.Invoke((MethodInvoker)delegate
                 {
                     Form.petecur.Dispose();
                     Form.Close();
-                    return 0;
                 });
             }
-            ui.Join(20000);
-            File.WriteAllText(Settings, settingsText);
-            stopping = true;
-            Requests.SuspendReadInfinite();
-            server.Join(5000);
-            Requests.Finalize();
-            Commands.Finalize();
+            finally
+            {
+                RestoreSettings();
+                stopping = true;
+                Requests.SuspendReadInfinite();
+                server.Join(5000);
+                Requests.Finalize();
+                Commands.Finalize();
+            }
+        }
+    }
+
+    /// <summary>
+    /// BelteDex.exe run as its own process, the way the README's start command runs it, with the
+    /// test as its input program. It returns once the start notice has been answered.
+    /// </summary>
+    public sealed class RunningBrowser : IDisposable
+    {
+        private readonly Channel requests = new Channel(BrowserToPelranix.MEMORY_ID);
+        private readonly Channel commands = new Channel(PelranixToBrowser.MEMORY_ID);
+
+        public RunningBrowser()
+        {
+            Assert.True(requests.Initialize() && commands.Initialize());
+            commands.ReadRetryCount = 50;
+            ProcessStartInfo start = new ProcessStartInfo("mono", "BelteDex.exe");
+            start.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            start.UseShellExecute = false;
+            start.RedirectStandardOutput = true;
+            start.EnvironmentVariables["MONO_BROWSER_ENGINE"] = "webkit";
+            Process = Process.Start(start);
+            Process.BeginOutputReadLine();
+            Assert.Equal("StartBrowser(NULL)\n", requests.SyncMemReadInfinite());
+            Assert.True(requests.SyncMemWrite("OK\n"));
+        }
+
+        public Process Process { get; private set; }
+
+        public string Send(string command)
+        {
+            return commands.SyncMemWriteAndRead(command + "\n");
+        }
+
+        public void Dispose()
+        {
+            if (!Process.HasExited)
+            {
+                Process.Kill();
+            }
+            Process.Dispose();
+            requests.Finalize();
+            commands.Finalize();
         }
     }
 }

@@ -19,13 +19,6 @@ namespace BelteDex.Tests
             return (Mono.WebKit.WebBrowser)webHost.GetValue(browser.Web);
         }
 
-        private static string Setting(string key)
-        {
-            System.Xml.XmlDocument settings = new System.Xml.XmlDocument();
-            settings.Load(Browser.Settings);
-            return settings.SelectSingleNode("//appSettings/add[@key='" + key + "']/@value").Value;
-        }
-
         [Fact]
         public void PageLoadsWithTitleAndAddress()
         {
@@ -157,7 +150,7 @@ namespace BelteDex.Tests
                 browser.Choose("　大");
                 WebBrowser web = browser.Web;
                 Assert.Equal("font-size:large;", browser.Ui(() => web.Document.Body.Style));
-                Assert.Equal("大", Setting("Configuration.BrowserFontSize"));
+                Assert.Equal("大", Browser.Setting("Configuration.BrowserFontSize"));
             }
         }
 
@@ -172,7 +165,7 @@ namespace BelteDex.Tests
                 browser.Choose("表示倍率");
                 browser.Choose("　150%");
                 Assert.Equal(150, Engine(browser).Zoom);
-                Assert.Equal("150%", Setting("Configuration.BrowserZoom"));
+                Assert.Equal("150%", Browser.Setting("Configuration.BrowserZoom"));
             }
         }
 

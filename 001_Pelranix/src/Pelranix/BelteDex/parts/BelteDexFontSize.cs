@@ -110,7 +110,8 @@ namespace Pelranix.BelteDex.parts
             {
                 if (-1 != s.IndexOf("font-size:"))
                 {
-                    BrowserFontSize = GetFontSizeTypeByStyle(s);
+                    // The split dropped the ';' that the style strings end in.
+                    BrowserFontSize = GetFontSizeTypeByStyle(s + ";");
                     break;
                 }
             }
