@@ -381,10 +381,32 @@ int SetLayeredWindowAttributes(intptr_t hWnd, int crKey, unsigned char Alpha, in
     return 1;
 }
 
+/* Windows made topmost; the request is sent again on each move, since a window manager only
+ * takes it once the window is mapped. */
+static Window topmost[16];
+static int topmost_count;
+
+/* Asks a window manager to keep the window above the others (_NET_WM_STATE_ABOVE), and raises it. */
+static void keep_above(Display *d, Window w)
+{
+    XEvent event;
+    memset(&event, 0, sizeof(event));
+    event.xclient.type = ClientMessage;
+    event.xclient.window = w;
+    event.xclient.message_type = XInternAtom(d, "_NET_WM_STATE", False);
+    event.xclient.format = 32;
+    event.xclient.data.l[0] = 1;
+    event.xclient.data.l[1] = (long)XInternAtom(d, "_NET_WM_STATE_ABOVE", False);
+    event.xclient.data.l[3] = 1;
+    XSendEvent(d, DefaultRootWindow(d), False, SubstructureRedirectMask | SubstructureNotifyMask, &event);
+    XRaiseWindow(d, w);
+}
+
 int SetWindowPos(intptr_t hWnd, int hWndInsertAfter, int X, int Y, int cx, int cy, unsigned int uFlags)
 {
     Display *d = get_display();
     Window w;
+    int i;
     if (d == NULL) {
         return 0;
     }
@@ -396,8 +418,13 @@ int SetWindowPos(intptr_t hWnd, int hWndInsertAfter, int X, int Y, int cx, int c
     if (!(uFlags & SWP_NOSIZE) && cx > 0 && cy > 0) {
         XResizeWindow(d, w, (unsigned int)cx, (unsigned int)cy);
     }
-    if (hWndInsertAfter == HWND_TOPMOST) {
-        XRaiseWindow(d, w);
+    for (i = 0; i < topmost_count && topmost[i] != w; i++) {
+    }
+    if (hWndInsertAfter == HWND_TOPMOST && i == topmost_count && topmost_count < 16) {
+        topmost[topmost_count++] = w;
+    }
+    if (i < topmost_count) {
+        keep_above(d, w);
     }
     ignore_errors_end(d);
     return 1;
