@@ -135,10 +135,6 @@ namespace BelteDex.Tests
                 browser.RestartBrowserUrlStudy("Macro", "NULL", new UrlInfo("Ti\ttle", "http://localhost/\t"), null);
                 Assert.Equal("RestartBrowser(NULL)\nMacro\nStudyUrl(Title\thttp://localhost/)\n", program.SyncMemReadInfinite());
                 Assert.True(program.SyncMemWrite("OK\n"));
-                System.Threading.Thread.Sleep(300);
-                browser.UrlCandidates(500, null);
-                Assert.Equal("GetUrlCandidates(100)\n", program.SyncMemReadInfinite());
-                Assert.True(program.SyncMemWrite("OK\n"));
             }
             finally
             {

@@ -193,8 +193,8 @@ namespace Pelranix.BelteDex.parts
         }
 
         /// <summary>
-        /// Updates the assembly's .config file, then reloads the in-memory settings from it. Only an existing &lt;add&gt;
-        /// key is changed.
+        /// Updates the assembly's .config file, then reloads the in-memory settings from it. Only
+        /// an existing &lt;add&gt; key is changed.
         /// </summary>
         public void ExchangeConfigValue(string key, string value)
         {
