@@ -109,6 +109,14 @@ int PelranixMemFinish(void)
     return 1;
 }
 
+/* Maps the open area and closes its descriptor; NULL on failure. */
+static area_t *map_area(int fd, size_t size)
+{
+    area_t *area = mmap(NULL, size, PROT_READ | PROT_WRITE, MAP_SHARED, fd, 0);
+    close(fd);
+    return area == MAP_FAILED ? NULL : area;
+}
+
 static area_t *open_area(const char *id, int capacity, size_t *mapped)
 {
     char name[256];
@@ -126,9 +134,8 @@ static area_t *open_area(const char *id, int capacity, size_t *mapped)
             close(fd);
             return NULL;
         }
-        area = mmap(NULL, *mapped, PROT_READ | PROT_WRITE, MAP_SHARED, fd, 0);
-        close(fd);
-        if (area == MAP_FAILED) {
+        area = map_area(fd, *mapped);
+        if (area == NULL) {
             return NULL;
         }
         pthread_mutexattr_init(&attr);
@@ -157,9 +164,8 @@ static area_t *open_area(const char *id, int capacity, size_t *mapped)
         return NULL;
     }
     *mapped = (size_t)st.st_size;
-    area = mmap(NULL, *mapped, PROT_READ | PROT_WRITE, MAP_SHARED, fd, 0);
-    close(fd);
-    if (area == MAP_FAILED) {
+    area = map_area(fd, *mapped);
+    if (area == NULL) {
         return NULL;
     }
     for (i = 0; i < 100 && area->magic != AREA_MAGIC; i++) {

@@ -54,6 +54,21 @@ static void ignore_errors_end(Display *d)
     XSetErrorHandler(previous_handler);
 }
 
+/* Sends a window manager, if one runs, an EWMH request about the window. */
+static void ask_window_manager(Display *d, Window w, const char *request, long l0, long l1, long l3)
+{
+    XEvent event;
+    memset(&event, 0, sizeof(event));
+    event.xclient.type = ClientMessage;
+    event.xclient.window = w;
+    event.xclient.message_type = XInternAtom(d, request, False);
+    event.xclient.format = 32;
+    event.xclient.data.l[0] = l0;
+    event.xclient.data.l[1] = l1;
+    event.xclient.data.l[3] = l3;
+    XSendEvent(d, DefaultRootWindow(d), False, SubstructureRedirectMask | SubstructureNotifyMask, &event);
+}
+
 static int has_wm_state(Display *d, Window w)
 {
     Atom type;
@@ -352,20 +367,12 @@ int SetForegroundWindow(intptr_t hwnd)
 {
     Display *d = get_display();
     Window w;
-    XEvent event;
     if (d == NULL) {
         return 0;
     }
     ignore_errors_begin();
     w = top_level(d, (Window)hwnd);
-    memset(&event, 0, sizeof(event));
-    event.xclient.type = ClientMessage;
-    event.xclient.window = w;
-    event.xclient.message_type = XInternAtom(d, "_NET_ACTIVE_WINDOW", False);
-    event.xclient.format = 32;
-    event.xclient.data.l[0] = 1;
-    event.xclient.data.l[1] = CurrentTime;
-    XSendEvent(d, DefaultRootWindow(d), False, SubstructureRedirectMask | SubstructureNotifyMask, &event);
+    ask_window_manager(d, w, "_NET_ACTIVE_WINDOW", 1, CurrentTime, 0);
     XRaiseWindow(d, w);
     XSetInputFocus(d, w, RevertToParent, CurrentTime);
     ignore_errors_end(d);
@@ -389,16 +396,7 @@ static int topmost_count;
 /* Asks a window manager to keep the window above the others (_NET_WM_STATE_ABOVE), and raises it. */
 static void keep_above(Display *d, Window w)
 {
-    XEvent event;
-    memset(&event, 0, sizeof(event));
-    event.xclient.type = ClientMessage;
-    event.xclient.window = w;
-    event.xclient.message_type = XInternAtom(d, "_NET_WM_STATE", False);
-    event.xclient.format = 32;
-    event.xclient.data.l[0] = 1;
-    event.xclient.data.l[1] = (long)XInternAtom(d, "_NET_WM_STATE_ABOVE", False);
-    event.xclient.data.l[3] = 1;
-    XSendEvent(d, DefaultRootWindow(d), False, SubstructureRedirectMask | SubstructureNotifyMask, &event);
+    ask_window_manager(d, w, "_NET_WM_STATE", 1, (long)XInternAtom(d, "_NET_WM_STATE_ABOVE", False), 1);
     XRaiseWindow(d, w);
 }
 

@@ -78,7 +78,7 @@ namespace Pelranix.BelteDex.ComnMem
         /// </summary>
         public bool SyncWriteResponse(bool okng)
         {
-            string responseData = okng ? PelranixPTBIndicate.RESPONSE_OK : PelranixPTBIndicate.RESPONSE_NG;
+            string responseData = MakeResponseString(okng);
             log.Info("write 応答<" + responseData + ">");
             return SyncMemWrite(responseData);
         }
@@ -88,9 +88,14 @@ namespace Pelranix.BelteDex.ComnMem
         /// </summary>
         public void AsyncWriteResponse(bool okng, PelranixComnMemBoolCallback callback)
         {
-            string responseData = okng ? PelranixPTBIndicate.RESPONSE_OK : PelranixPTBIndicate.RESPONSE_NG;
+            string responseData = MakeResponseString(okng);
             log.Info("write 応答<" + responseData + ">");
             AsyncMemWrite(responseData, callback);
+        }
+
+        private static string MakeResponseString(bool okng)
+        {
+            return okng ? PelranixPTBIndicate.RESPONSE_OK : PelranixPTBIndicate.RESPONSE_NG;
         }
 
         private static bool IsIndicate(string indicate, string name)
