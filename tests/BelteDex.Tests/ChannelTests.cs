@@ -37,6 +37,25 @@ namespace BelteDex.Tests
             }
         }
 
+        /// <summary>
+        /// Runs a test on the two sides of one channel, and releases both.
+        /// </summary>
+        private static void Pair(string id, Action<Quick, Quick> test)
+        {
+            Quick a = new Quick(id);
+            Quick b = new Quick(id);
+            Assert.True(a.Initialize() && b.Initialize());
+            try
+            {
+                test(a, b);
+            }
+            finally
+            {
+                a.Finalize();
+                b.Finalize();
+            }
+        }
+
         [Fact]
         public void RequestIsAnsweredByTheOtherSide()
         {
@@ -76,31 +95,20 @@ namespace BelteDex.Tests
         [Fact]
         public void WriteClearsAStaleReplyFirst()
         {
-            Quick a = new Quick("ClearTest");
-            Quick b = new Quick("ClearTest");
-            Assert.True(a.Initialize() && b.Initialize());
-            try
+            Pair("ClearTest", (a, b) =>
             {
                 Assert.True(b.SyncMemWrite("stale\n"));
                 Assert.True(a.SyncMemWrite("question\n"));
                 // The stale reply was drained by a's write, so a reads nothing.
                 Assert.Null(a.SyncMemRead());
                 Assert.Equal("question\n", b.SyncMemRead());
-            }
-            finally
-            {
-                a.Finalize();
-                b.Finalize();
-            }
+            });
         }
 
         [Fact]
         public void RetriesStopAtTheirLimitsAndAtForceExit()
         {
-            Quick a = new Quick("RetryTest");
-            Quick b = new Quick("RetryTest");
-            Assert.True(a.Initialize() && b.Initialize());
-            try
+            Pair("RetryTest", (a, b) =>
             {
                 // Nothing comes, so the read gives up after its retries.
                 Stopwatch watch = Stopwatch.StartNew();
@@ -122,21 +130,13 @@ namespace BelteDex.Tests
                 Assert.True(writer.Join(2000));
                 Assert.False(result);
                 Assert.Equal("first\n", b.SyncMemRead());
-            }
-            finally
-            {
-                a.Finalize();
-                b.Finalize();
-            }
+            });
         }
 
         [Fact]
         public void SuspendEndsTheEndlessRead()
         {
-            Quick a = new Quick("SuspendTest");
-            Quick b = new Quick("SuspendTest");
-            Assert.True(a.Initialize() && b.Initialize());
-            try
+            Pair("SuspendTest", (a, b) =>
             {
                 bool called = false;
                 a.AsyncMemReadInfinite(data => called = true);
@@ -146,12 +146,7 @@ namespace BelteDex.Tests
                 Thread.Sleep(200);
                 Assert.False(called);
                 Assert.Equal("late\n", a.SyncMemRead());
-            }
-            finally
-            {
-                a.Finalize();
-                b.Finalize();
-            }
+            });
         }
 
         [Fact]
