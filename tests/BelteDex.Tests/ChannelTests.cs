@@ -4,6 +4,7 @@ namespace BelteDex.Tests
     using System.Collections.Generic;
     using System.Diagnostics;
     using System.Linq;
+    using System.Reflection;
     using System.Threading;
     using System.Windows.Forms;
     using Pelranix.BelteDex.ComnMem;
@@ -270,9 +271,13 @@ namespace BelteDex.Tests
         {
             using (Browser browser = new Browser())
             {
-                // Ctrl+` shows the debug panel.
+                // Ctrl+` shows the debug panel above the address label, the lists and the page.
+                MethodInfo keyDown = browser.Form.GetType().GetMethod("BelteDexMainForm_KeyDown", BindingFlags.NonPublic | BindingFlags.Instance);
+                Action toggle = () => keyDown.Invoke(browser.Form, new object[] { browser.Form, new KeyEventArgs(Keys.Control | Keys.Oemtilde) });
+                browser.Ui(toggle);
                 Panel panel = browser.Find<Panel>("panelDebug");
-                browser.Ui(() => panel.Visible = true);
+                Assert.True(browser.Ui(() => panel.Visible));
+                Assert.Empty(browser.Ui(() => browser.Form.Controls.Cast<Control>().Where(c => c != panel && c.Bounds.IntersectsWith(panel.Bounds)).Select(c => c.Name).ToList()));
                 ComboBox keyboard = browser.Find<ComboBox>("cmbKeyboard");
                 browser.Ui(() => keyboard.SelectedIndex = 2);
                 string[,] buttons = { { "btnStartBrowser", "StartBrowser(ひらがな.cfg)\n" }, { "btnCfgChange", "LoadCfgNc(ひらがな.cfg)\n" }, { "btnEndBrowser", "EndBrowser(ひらがな.cfg)\n" } };
@@ -282,6 +287,11 @@ namespace BelteDex.Tests
                     browser.Ui(() => button.PerformClick());
                     Browser.WaitFor(() => browser.Received.Contains(buttons[i, 1]));
                 }
+
+                // Ctrl+` again hides it and puts the label back at the top.
+                browser.Ui(toggle);
+                Label label = browser.Find<Label>("urlLabel");
+                Assert.Equal(0, browser.Ui(() => label.Top));
             }
         }
 

@@ -3357,23 +3357,23 @@ namespace Pelranix.BelteDex
         private void SetControlSize()
         {
             // The browser's Left is the single source of the layout: 0 gives a full-width page,
-            // 271 gives the menu column. urlLabel and every list box are placed from it.
+            // 271 gives the menu column. urlLabel and every list box are placed from it, below the
+            // debug panel while it is shown.
             int leftWidth = webBrowser1.Left;
             //------生成開始
-            this.urlLabel.Top = 0;
+            this.urlLabel.Top = this.debugMode ? this.panelDebug.Bottom : 0;
             this.urlLabel.Width = (int)this.ClientSize.Width - leftWidth;
             this.urlLabel.Left = leftWidth;
 
             webBrowser1.Top = urlLabel.Bottom + 1;
             webBrowser1.Width = (int)this.ClientSize.Width - leftWidth;
-            // The browser fills the client height below the 18 px address label, whatever Top the
-            // debug mode set before.
+            // The browser fills the client height below the 18 px address label.
             webBrowser1.Height = (int)this.ClientSize.Height - webBrowser1.Top;
             //------生成終了
 
 
             Point p = new Point(0, this.urlLabel.Top);
-            Size s = new Size(leftWidth, this.ClientSize.Height);
+            Size s = new Size(leftWidth, this.ClientSize.Height - this.urlLabel.Top);
             this.listBoxMenu.Location = p;
             this.listBoxMenu.Size = s;
             this.listBoxSubMenu.Location = p;
