@@ -1,8 +1,9 @@
 // Part of the renderer stand-in (see WebBrowser.cs). Lib.Harmony bridges the members that Mono's
 // WinForms never passes to an engine: WebBrowser.DocumentStream, HtmlElement.Focus,
-// HtmlElement.InvokeMember, WebBrowserBase.ActiveXInstance (for ExecWB's optical zoom) and
+// HtmlElement.InvokeMember, WebBrowserBase.ActiveXInstance (for ExecWB's optical zoom),
 // WebBrowser.Print (to a stand-in printer that writes the page's text to BelteDexPrint.txt beside
-// the exe). It also makes HtmlElement.OffsetParent null where the engine's is, as on Windows;
+// the exe) and the typed characters that reach the WebBrowser's window (to the focused text
+// field). It also makes HtmlElement.OffsetParent null where the engine's is, as on Windows;
 // Mono wraps the null, so a walk up the offset parents never ends.
 namespace Mono.WebKit
 {
@@ -18,6 +19,7 @@ namespace Mono.WebKit
     internal static class Bridge
     {
         private const int OLECMDID_OPTICAL_ZOOM = 63;
+        private const int WM_CHAR = 0x0102;
 
         public const string PRINT_FILE = "BelteDexPrint.txt";
 
@@ -33,6 +35,7 @@ namespace Mono.WebKit
             Prefix(harmony, typeof(WebBrowserBase).GetProperty("ActiveXInstance").GetGetMethod(), "ActiveXInstance");
             Prefix(harmony, typeof(System.Windows.Forms.WebBrowser).GetMethod("Print"), "Print");
             Prefix(harmony, typeof(HtmlElement).GetProperty("OffsetParent").GetGetMethod(), "OffsetParent");
+            Prefix(harmony, typeof(WebBrowserBase).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance), "WndProc");
         }
 
         private static void Prefix(Harmony harmony, MethodBase original, string prefix)
@@ -120,6 +123,20 @@ namespace Mono.WebKit
             }
             __result = null;
             return false;
+        }
+
+        /// <summary>
+        /// A typed character goes to the page's focused element, and then on through Mono's own
+        /// handling.
+        /// </summary>
+        private static void WndProc(WebBrowserBase __instance, ref Message m)
+        {
+            WebBrowser engine = Engine(__instance);
+            Element field = m.Msg != WM_CHAR || engine == null || engine.Page == null ? null : engine.Page.Active as Element;
+            if (field != null)
+            {
+                field.TypeKey((char)m.WParam.ToInt32());
+            }
         }
 
         /// <summary>

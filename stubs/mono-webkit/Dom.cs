@@ -347,7 +347,7 @@ namespace Mono.WebKit
                 string type = element.GetAttribute("type").ToLowerInvariant();
                 if (control.Name == "select")
                 {
-                    foreach (HtmlNode option in control.Descendants("option").Where(o => o.Attributes.Contains("selected")))
+                    foreach (HtmlNode option in Document.Chosen(control))
                     {
                         pairs.Add(Pair(name, option.GetAttributeValue("value", Document.Fold(option.InnerText))));
                     }
@@ -375,6 +375,51 @@ namespace Mono.WebKit
             string action = HtmlEntity.DeEntitize(form.GetAttributeValue("action", ""));
             Uri target = action == "" ? new Uri(document.Url) : new Uri(new Uri(document.Url), action);
             document.Navigate(target.GetLeftPart(UriPartial.Path) + "?" + string.Join("&", pairs));
+        }
+
+        /// <summary>
+        /// A key typed into the focused text field (input text or password, or textarea): a
+        /// printable character is added to its value and Backspace takes the last one off. Enter
+        /// in an input submits its form. Other keys are left alone.
+        /// </summary>
+        internal void TypeKey(char key)
+        {
+            string type = GetAttribute("type").ToLowerInvariant();
+            bool input = node.Name == "input" && (type == "text" || type == "password");
+            if (!input && node.Name != "textarea")
+            {
+                return;
+            }
+            string value = input ? GetAttribute("value") : HtmlEntity.DeEntitize(node.InnerText);
+            if (key == '\r' && input)
+            {
+                Element form = (Element)document.Wrap(node.Ancestors("form").FirstOrDefault());
+                if (form != null)
+                {
+                    form.Submit(form.node);
+                }
+                return;
+            }
+            if (key == '\b' && value.Length > 0)
+            {
+                value = value.Substring(0, value.Length - 1);
+            }
+            else if (!char.IsControl(key))
+            {
+                value += key;
+            }
+            else
+            {
+                return;
+            }
+            if (input)
+            {
+                SetAttribute("value", value);
+            }
+            else
+            {
+                InnerText = value;
+            }
         }
 
         private static string Pair(string name, string value)
@@ -435,6 +480,17 @@ namespace Mono.WebKit
         internal static string Fold(string s)
         {
             return System.Text.RegularExpressions.Regex.Replace(HtmlEntity.DeEntitize(s ?? ""), @"\s+", " ").Trim();
+        }
+
+        /// <summary>
+        /// The options a select has chosen: those marked selected, else the first one of a
+        /// single select, as a browser shows and submits it.
+        /// </summary>
+        internal static IEnumerable<HtmlNode> Chosen(HtmlNode select)
+        {
+            List<HtmlNode> options = select.Descendants("option").ToList();
+            List<HtmlNode> selected = options.Where(o => o.Attributes.Contains("selected")).ToList();
+            return selected.Count > 0 || select.Attributes.Contains("multiple") ? selected : options.Take(1);
         }
 
         internal INode Wrap(HtmlNode node)
@@ -716,7 +772,7 @@ namespace Mono.WebKit
                 }
                 return "[" + element.GetAttribute("value") + "]";
             case "select":
-                return "[" + string.Join(",", node.Descendants("option").Where(o => o.Attributes.Contains("selected")).Select(o => Fold(o.InnerText))) + " v]";
+                return "[" + string.Join(",", Chosen(node).Select(o => Fold(o.InnerText))) + " v]";
             case "textarea":
                 return "[" + Fold(node.InnerText) + "]";
             case "img":

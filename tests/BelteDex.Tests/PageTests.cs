@@ -113,10 +113,11 @@ namespace BelteDex.Tests
         }
 
         [Fact]
-        public void TextInputFocusesTheFieldAndHandsOver()
+        public void TextInputTakesTheTypedTextAndEnterSubmitsItsForm()
         {
             string next = Browser.Page("next.html", "");
-            string url = Browser.Page("text.html", "<p>name</p><input type=\"text\" name=\"q\"><textarea></textarea>");
+            string url = Browser.Page("text.html", "<form action=\"next.html\"><p>name</p><input type=\"text\" name=\"q\"><textarea></textarea>"
+                + "<select name=\"s\"><option value=\"a\">A</option><option value=\"b\">B</option></select></form>");
             using (Browser browser = new Browser())
             {
                 Assert.Equal("OK\n", browser.Send("SetMacroAtInput(InputMacro)"));
@@ -127,11 +128,16 @@ namespace BelteDex.Tests
                 browser.Choose("q");
                 Browser.WaitFor(() => browser.Received.Contains("SuspendBrowser(NULL)\nInputMacro\n"));
                 WebBrowser web = browser.Web;
-                Assert.Equal("q", browser.Ui(() => web.Document.ActiveElement.GetAttribute("name")));
                 Assert.Equal(0, browser.Ui(() => web.Left));
 
-                // The next page brings the browser back.
-                Assert.Equal("OK\n", browser.Send("EventUrl(" + next + ")"));
+                // The keys go to the focused field, and the view shows its value.
+                browser.Ui(() => SendKeys.SendWait("hellx{BACKSPACE}o"));
+                Browser.WaitFor(() => browser.Ui(() => Engine(browser).Text).Contains("[hello]"));
+
+                // Enter submits the form, with the select's first option, and the next page brings
+                // the browser back.
+                browser.Ui(() => SendKeys.SendWait("{ENTER}"));
+                Browser.WaitFor(() => browser.Address == next + "?q=hello&s=a");
                 Browser.WaitFor(() => browser.Received.Contains("RestartBrowser(NULL)\nInputEndMacro\n"));
                 Browser.WaitFor(() => browser.Ui(() => web.Left) == 271);
             }
