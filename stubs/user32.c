@@ -4,23 +4,29 @@
  * from the exe's folder. Under Mono a window handle is an X11 window id, and a form's handle is
  * its client window inside its top-level window, the one that carries the title. A top-level
  * window is a child of the root, or, where a window manager frames it, the window in the frame
- * that has WM_STATE.
+ * that has WM_STATE. The window list is the window manager's client list where one runs.
  *
- * SetLayeredWindowAttributes only reports success: colour-key transparency needs a compositor,
- * which X11 does not have here.
+ * A colour key (SetLayeredWindowAttributes with LWA_COLORKEY) is done with the Shape extension:
+ * a thread with its own connection watches the window with the Damage extension and, after each
+ * paint, shapes it to the pixels that are not the key colour.
  */
+#include <pthread.h>
 #include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
+#include <unistd.h>
 #include <X11/Xatom.h>
 #include <X11/Xlib.h>
 #include <X11/Xutil.h>
+#include <X11/extensions/Xdamage.h>
+#include <X11/extensions/shape.h>
 
 #define GW_OWNER 4
 #define SW_RESTORE 9
 #define HWND_TOPMOST ((intptr_t)-1)
 #define SWP_NOSIZE 0x0001
 #define SWP_NOMOVE 0x0002
+#define LWA_COLORKEY 0x00000001
 
 static Display *display;
 
@@ -81,6 +87,45 @@ static int has_wm_state(Display *d, Window w)
         XFree(value);
     }
     return type == wmState;
+}
+
+/* The window's WM_STATE (NormalState, IconicState, ...), or -1 when it has none. */
+static long wm_state(Display *d, Window w)
+{
+    Atom type;
+    int format;
+    unsigned long items, after;
+    unsigned char *value = NULL;
+    long state = -1;
+    Atom wmState = XInternAtom(d, "WM_STATE", False);
+    if (XGetWindowProperty(d, w, wmState, 0, 2, False, wmState, &type, &format, &items, &after,
+                           &value) == Success && value != NULL && items > 0) {
+        state = ((long *)value)[0];
+    }
+    if (value != NULL) {
+        XFree(value);
+    }
+    return state;
+}
+
+/* Whether the window's _NET_WM_STATE holds the state. */
+static int has_net_state(Display *d, Window w, const char *state)
+{
+    Atom type, wanted = XInternAtom(d, state, False);
+    int format;
+    unsigned long items = 0, after, i;
+    unsigned char *value = NULL;
+    int found = 0;
+    if (XGetWindowProperty(d, w, XInternAtom(d, "_NET_WM_STATE", False), 0, 64, False, XA_ATOM, &type,
+                           &format, &items, &after, &value) == Success && value != NULL) {
+        for (i = 0; i < items; i++) {
+            found = found || ((Atom *)value)[i] == wanted;
+        }
+    }
+    if (value != NULL) {
+        XFree(value);
+    }
+    return found;
 }
 
 /* The top-level window that holds the window. */
@@ -188,15 +233,43 @@ static int copy_utf8(char *buffer, int size, const char *s)
     return n;
 }
 
+/* The top-level windows from the bottom of the stack up: the window manager's client list where
+ * one runs, else the root's children as the top-level windows they hold. Freed with XFree. */
+static Window *stacking(Display *d, unsigned long *count)
+{
+    Atom type;
+    int format;
+    unsigned long after;
+    unsigned char *value = NULL;
+    Window root, parent, *children = NULL;
+    unsigned int n = 0, i;
+
+    if (XGetWindowProperty(d, DefaultRootWindow(d), XInternAtom(d, "_NET_CLIENT_LIST_STACKING", False), 0,
+                           65536, False, XA_WINDOW, &type, &format, count, &after, &value) == Success
+        && value != NULL) {
+        return (Window *)value;
+    }
+    *count = 0;
+    if (!XQueryTree(d, DefaultRootWindow(d), &root, &parent, &children, &n)) {
+        return NULL;
+    }
+    for (i = 0; i < n; i++) {
+        children[i] = client_of(d, children[i]);
+    }
+    *count = n;
+    return children;
+}
+
 /* The top-level windows of the display from the top of the stack down, as EnumWindows gives
  * them: the one after hWndChildAfter, or the first when it is 0. */
 intptr_t FindWindowExW(intptr_t hWndParent, intptr_t hWndChildAfter, intptr_t lpszClass, intptr_t lpszWindow)
 {
     Display *d = get_display();
-    Window root, parent, *children = NULL;
-    unsigned int count = 0;
+    Window *windows;
+    unsigned long count = 0;
     intptr_t found = 0;
-    int i;
+    long i;
+    (void)hWndParent;
     (void)lpszClass;
     (void)lpszWindow;
 
@@ -204,42 +277,47 @@ intptr_t FindWindowExW(intptr_t hWndParent, intptr_t hWndChildAfter, intptr_t lp
         return 0;
     }
     ignore_errors_begin();
-    if (XQueryTree(d, hWndParent != 0 ? (Window)hWndParent : DefaultRootWindow(d), &root, &parent,
-                   &children, &count)) {
-        /* XQueryTree lists the children from the bottom of the stack up. */
-        i = (int)count - 1;
-        if (hWndChildAfter != 0) {
-            while (i >= 0 && client_of(d, children[i]) != (Window)hWndChildAfter) {
-                i--;
-            }
+    windows = stacking(d, &count);
+    i = (long)count - 1;
+    if (hWndChildAfter != 0) {
+        while (i >= 0 && windows[i] != (Window)hWndChildAfter) {
             i--;
         }
-        if (i >= 0) {
-            found = (intptr_t)client_of(d, children[i]);
-        }
+        i--;
     }
-    if (children != NULL) {
-        XFree(children);
+    if (i >= 0) {
+        found = (intptr_t)windows[i];
+    }
+    if (windows != NULL) {
+        XFree(windows);
     }
     ignore_errors_end(d);
     return found;
 }
 
+/* The owner is the window the window is transient for. WinForms on Windows gives a form that is
+ * not shown in the taskbar a hidden owner window; Mono marks it skip-taskbar instead, and such a
+ * window answers the root window as its owner. */
 intptr_t GetWindow(intptr_t hwnd, unsigned int uCmd)
 {
     Display *d = get_display();
-    Window owner = 0;
+    Window owner = 0, w;
     if (d == NULL || uCmd != GW_OWNER) {
         return 0;
     }
     ignore_errors_begin();
-    if (!XGetTransientForHint(d, top_level(d, (Window)hwnd), &owner)) {
+    w = top_level(d, (Window)hwnd);
+    if (!XGetTransientForHint(d, w, &owner)) {
         owner = 0;
+    }
+    if (owner == 0 && has_net_state(d, w, "_NET_WM_STATE_SKIP_TASKBAR")) {
+        owner = DefaultRootWindow(d);
     }
     ignore_errors_end(d);
     return (intptr_t)owner;
 }
 
+/* WS_VISIBLE: the window is mapped, or a window manager holds it iconic (and unmapped). */
 int IsWindowVisible(intptr_t hwnd)
 {
     Display *d = get_display();
@@ -249,7 +327,8 @@ int IsWindowVisible(intptr_t hwnd)
         return 0;
     }
     ignore_errors_begin();
-    visible = XGetWindowAttributes(d, (Window)hwnd, &attributes) && attributes.map_state == IsViewable;
+    visible = XGetWindowAttributes(d, (Window)hwnd, &attributes)
+              && (attributes.map_state != IsUnmapped || wm_state(d, (Window)hwnd) == IconicState);
     ignore_errors_end(d);
     return visible;
 }
@@ -312,23 +391,12 @@ intptr_t GetClassName(intptr_t hwnd, char *str, int size)
 int IsIconic(intptr_t hWnd)
 {
     Display *d = get_display();
-    Atom wmState, type;
-    int format;
-    unsigned long items, after;
-    unsigned char *value = NULL;
-    int iconic = 0;
+    int iconic;
     if (d == NULL) {
         return 0;
     }
     ignore_errors_begin();
-    wmState = XInternAtom(d, "WM_STATE", False);
-    if (XGetWindowProperty(d, top_level(d, (Window)hWnd), wmState, 0, 2, False, wmState, &type, &format,
-                           &items, &after, &value) == Success && value != NULL) {
-        iconic = items > 0 && ((long *)value)[0] == IconicState;
-    }
-    if (value != NULL) {
-        XFree(value);
-    }
+    iconic = wm_state(d, top_level(d, (Window)hWnd)) == IconicState;
     ignore_errors_end(d);
     return iconic;
 }
@@ -379,12 +447,174 @@ int SetForegroundWindow(intptr_t hwnd)
     return 1;
 }
 
+/* Windows with a colour key. What lies outside a window's shape is not kept, so a window is
+ * shaped only once it has been painted whole, unshaped (fresh), at the size it was last asked
+ * for. The watcher follows that in the order its own connection gets the events. */
+struct layered {
+    Window client, top;
+    unsigned long key;
+    Damage damage;
+    int fresh, painted, width, height;
+};
+
+static struct layered layered[16];
+static int layered_count;
+static pthread_mutex_t layered_lock = PTHREAD_MUTEX_INITIALIZER;
+static Display *watcher;
+static int damage_event, shape_event;
+static XErrorHandler host_handler;
+
+/* A window can vanish while it is being shaped. The watcher's errors are ignored here, since its
+ * thread must never call into the host's (managed) handler; the others go on to that handler. */
+static int watcher_errors(Display *d, XErrorEvent *e)
+{
+    return d == watcher ? 0 : host_handler(d, e);
+}
+
+/* Shapes the window to the pixels of its client window that are not the key colour, one
+ * rectangle for each run of them in a row. */
+static void shape_to_key(struct layered *l, int width, int height)
+{
+    XImage *image = XGetImage(watcher, l->client, 0, 0, (unsigned int)width, (unsigned int)height, AllPlanes, ZPixmap);
+    XRectangle *runs;
+    int x, y, end, n = 0, ox = 0, oy = 0;
+    Window child;
+    if (image == NULL) {
+        return;
+    }
+    runs = malloc(sizeof(XRectangle) * (size_t)((width / 2 + 1) * height));
+    for (y = 0; y < height; y++) {
+        for (x = 0; x < width; x = end) {
+            for (; x < width && (XGetPixel(image, x, y) & 0xFFFFFF) == l->key; x++) {
+            }
+            for (end = x; end < width && (XGetPixel(image, end, y) & 0xFFFFFF) != l->key; end++) {
+            }
+            if (end > x) {
+                runs[n].x = (short)x;
+                runs[n].y = (short)y;
+                runs[n].width = (unsigned short)(end - x);
+                runs[n].height = 1;
+                n++;
+            }
+        }
+    }
+    XTranslateCoordinates(watcher, l->client, l->top, 0, 0, &ox, &oy, &child);
+    XShapeCombineRectangles(watcher, l->top, ShapeBounding, ox, oy, runs, n, ShapeSet, Unsorted);
+    free(runs);
+    XDestroyImage(image);
+}
+
+/* One event on the watcher's connection: a window unshaped by SetWindowPos is fresh again, a
+ * fresh window that has reached the asked size is repainted whole, and a paint is noted. */
+static void follow(XEvent *event)
+{
+    int i;
+    for (i = 0; i < layered_count; i++) {
+        struct layered *l = &layered[i];
+        if (event->type == shape_event && ((XShapeEvent *)event)->window == l->top && !((XShapeEvent *)event)->shaped) {
+            l->fresh = 1;
+            l->painted = 0;
+        } else if (event->type == ConfigureNotify && event->xconfigure.window == l->client && l->fresh
+                   && event->xconfigure.width == l->width && event->xconfigure.height == l->height) {
+            XClearArea(watcher, l->client, 0, 0, 0, 0, True);
+            l->painted = 0;
+        } else if (event->type == damage_event && ((XDamageNotifyEvent *)event)->damage == l->damage) {
+            XDamageSubtract(watcher, l->damage, None, None);
+            l->painted = l->fresh;
+        } else if (event->type == DestroyNotify && event->xdestroywindow.window == l->client) {
+            layered[i--] = layered[--layered_count];
+        }
+    }
+}
+
+/* The watcher's thread: the windows painted whole are shaped once the drawing has stopped for
+ * 20 ms, since a paint comes as several drawings. */
+static void *watch(void *unused)
+{
+    XEvent event;
+    XWindowAttributes attributes;
+    int i;
+    (void)unused;
+    for (;;) {
+        XNextEvent(watcher, &event);
+        for (;;) {
+            pthread_mutex_lock(&layered_lock);
+            follow(&event);
+            pthread_mutex_unlock(&layered_lock);
+            if (!XPending(watcher)) {
+                usleep(20000);
+                if (!XPending(watcher)) {
+                    break;
+                }
+            }
+            XNextEvent(watcher, &event);
+        }
+        pthread_mutex_lock(&layered_lock);
+        for (i = 0; i < layered_count; i++) {
+            struct layered *l = &layered[i];
+            if (l->painted && XGetWindowAttributes(watcher, l->client, &attributes)
+                && (l->width == 0 || (attributes.width == l->width && attributes.height == l->height))) {
+                shape_to_key(l, attributes.width, attributes.height);
+                l->fresh = 0;
+                l->painted = 0;
+            }
+        }
+        pthread_mutex_unlock(&layered_lock);
+        XFlush(watcher);
+    }
+    return NULL;
+}
+
+static struct layered *find_layered(Window client)
+{
+    int i;
+    for (i = 0; i < layered_count; i++) {
+        if (layered[i].client == client) {
+            return &layered[i];
+        }
+    }
+    return NULL;
+}
+
+/* Only the colour key is done, on a 24-bit TrueColor screen: crKey is 0x00BBGGRR. */
 int SetLayeredWindowAttributes(intptr_t hWnd, int crKey, unsigned char Alpha, int dwFlags)
 {
-    (void)hWnd;
-    (void)crKey;
+    Display *d = get_display();
+    pthread_t thread;
+    int error_base;
+    struct layered *l;
     (void)Alpha;
-    (void)dwFlags;
+    if (d == NULL || !(dwFlags & LWA_COLORKEY)) {
+        return d != NULL;
+    }
+    pthread_mutex_lock(&layered_lock);
+    if (watcher == NULL && (watcher = XOpenDisplay(NULL)) != NULL) {
+        host_handler = XSetErrorHandler(watcher_errors);
+        XDamageQueryExtension(watcher, &damage_event, &error_base);
+        XShapeQueryExtension(watcher, &shape_event, &error_base);
+        damage_event += XDamageNotify;
+        shape_event += ShapeNotify;
+        pthread_create(&thread, NULL, watch, NULL);
+        pthread_detach(thread);
+    }
+    l = find_layered((Window)hWnd);
+    if (watcher != NULL && l == NULL && layered_count < 16) {
+        l = &layered[layered_count++];
+        memset(l, 0, sizeof(*l));
+        l->client = (Window)hWnd;
+        ignore_errors_begin();
+        l->top = top_level(d, l->client);
+        ignore_errors_end(d);
+        l->damage = XDamageCreate(watcher, l->client, XDamageReportNonEmpty);
+        l->fresh = 1;
+        XSelectInput(watcher, l->client, StructureNotifyMask);
+        XShapeSelectInput(watcher, l->top, ShapeNotifyMask);
+    }
+    if (l != NULL) {
+        l->key = (unsigned long)(((crKey & 0xFF) << 16) | (crKey & 0xFF00) | ((crKey >> 16) & 0xFF));
+        XFlush(watcher);
+    }
+    pthread_mutex_unlock(&layered_lock);
     return 1;
 }
 
@@ -400,20 +630,46 @@ static void keep_above(Display *d, Window w)
     XRaiseWindow(d, w);
 }
 
+/* Takes the minimum and maximum size that Mono puts in WM_NORMAL_HINTS out, so that a window
+ * manager gives the window the size asked for, as Windows does for a window without a caption or
+ * thick frame. */
+static void drop_size_limits(Display *d, Window w)
+{
+    XSizeHints hints;
+    long supplied;
+    if (XGetWMNormalHints(d, w, &hints, &supplied)) {
+        hints.flags &= ~(PMinSize | PMaxSize);
+        XSetWMNormalHints(d, w, &hints);
+    }
+}
+
 int SetWindowPos(intptr_t hWnd, int hWndInsertAfter, int X, int Y, int cx, int cy, unsigned int uFlags)
 {
     Display *d = get_display();
     Window w;
+    struct layered *l;
     int i;
     if (d == NULL) {
         return 0;
     }
     ignore_errors_begin();
     w = top_level(d, (Window)hWnd);
+    pthread_mutex_lock(&layered_lock);
+    l = find_layered((Window)hWnd);
+    if (l != NULL) {
+        /* Unshaped until it has been painted again at its new place and size. */
+        XShapeCombineMask(d, w, ShapeBounding, 0, 0, None, ShapeSet);
+        if (!(uFlags & SWP_NOSIZE) && cx > 0 && cy > 0) {
+            l->width = cx;
+            l->height = cy;
+        }
+    }
+    pthread_mutex_unlock(&layered_lock);
     if (!(uFlags & SWP_NOMOVE)) {
         XMoveWindow(d, w, X, Y);
     }
     if (!(uFlags & SWP_NOSIZE) && cx > 0 && cy > 0) {
+        drop_size_limits(d, w);
         XResizeWindow(d, w, (unsigned int)cx, (unsigned int)cy);
     }
     for (i = 0; i < topmost_count && topmost[i] != w; i++) {
@@ -428,8 +684,15 @@ int SetWindowPos(intptr_t hWnd, int hWndInsertAfter, int X, int Y, int cx, int c
     return 1;
 }
 
+/* bRepaint has the whole window painted again. */
 int MoveWindow(intptr_t hWnd, int X, int Y, int nWidth, int nHeight, int bRepaint)
 {
-    (void)bRepaint;
-    return SetWindowPos(hWnd, 0, X, Y, nWidth, nHeight, 0);
+    Display *d = get_display();
+    int moved = SetWindowPos(hWnd, 0, X, Y, nWidth, nHeight, 0);
+    if (d != NULL && bRepaint) {
+        ignore_errors_begin();
+        XClearArea(d, (Window)hWnd, 0, 0, 0, 0, True);
+        ignore_errors_end(d);
+    }
+    return moved;
 }

@@ -4,12 +4,14 @@
 // WebBrowser.Print (to a stand-in printer that writes the page's text to BelteDexPrint.txt beside
 // the exe) and the typed characters that reach the WebBrowser's window (to the focused text
 // field). It also makes HtmlElement.OffsetParent null where the engine's is, as on Windows;
-// Mono wraps the null, so a walk up the offset parents never ends.
+// Mono wraps the null, so a walk up the offset parents never ends. And it gives a form's window
+// the class name its CreateParams asked for, which Mono leaves out and the user32 stand-in reads.
 namespace Mono.WebKit
 {
     using System;
     using System.IO;
     using System.Reflection;
+    using System.Runtime.InteropServices;
     using System.Runtime.Remoting;
     using System.Runtime.Remoting.Messaging;
     using System.Runtime.Remoting.Proxies;
@@ -25,6 +27,8 @@ namespace Mono.WebKit
 
         private static readonly FieldInfo webHost = typeof(WebBrowserBase).GetField("webHost", BindingFlags.NonPublic | BindingFlags.Instance);
         private static readonly FieldInfo element = typeof(HtmlElement).GetField("element", BindingFlags.NonPublic | BindingFlags.Instance);
+        private static readonly PropertyInfo createParams = typeof(Control).GetProperty("CreateParams", BindingFlags.NonPublic | BindingFlags.Instance);
+        private static readonly FieldInfo display = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("DisplayHandle", BindingFlags.NonPublic | BindingFlags.Static);
 
         public static void Apply()
         {
@@ -36,6 +40,7 @@ namespace Mono.WebKit
             Prefix(harmony, typeof(System.Windows.Forms.WebBrowser).GetMethod("Print"), "Print");
             Prefix(harmony, typeof(HtmlElement).GetProperty("OffsetParent").GetGetMethod(), "OffsetParent");
             Prefix(harmony, typeof(WebBrowserBase).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance), "WndProc");
+            harmony.Patch(typeof(Control).GetMethod("CreateHandle", BindingFlags.NonPublic | BindingFlags.Instance), null, new HarmonyMethod(typeof(Bridge).GetMethod("CreateHandle", BindingFlags.NonPublic | BindingFlags.Static)));
         }
 
         private static void Prefix(Harmony harmony, MethodBase original, string prefix)
@@ -137,6 +142,44 @@ namespace Mono.WebKit
             {
                 field.TypeKey((char)m.WParam.ToInt32());
             }
+        }
+
+        [DllImport("libX11")]
+        private static extern int XQueryTree(IntPtr display, IntPtr window, out IntPtr root, out IntPtr parent, out IntPtr children, out int count);
+
+        [DllImport("libX11")]
+        private static extern int XSetClassHint(IntPtr display, IntPtr window, ref ClassHint hint);
+
+        [DllImport("libX11")]
+        private static extern int XFree(IntPtr data);
+
+        private struct ClassHint
+        {
+            public IntPtr Name;
+            public IntPtr Class;
+        }
+
+        /// <summary>
+        /// After a form's window is made, its top-level window (the parent of Mono's client
+        /// window) gets its class name as WM_CLASS.
+        /// </summary>
+        private static void CreateHandle(Control __instance)
+        {
+            IntPtr root, parent, children;
+            int count;
+            IntPtr x11 = !(__instance is Form) || display == null ? IntPtr.Zero : (IntPtr)display.GetValue(null);
+            if (x11 == IntPtr.Zero || XQueryTree(x11, __instance.Handle, out root, out parent, out children, out count) == 0)
+            {
+                return;
+            }
+            if (children != IntPtr.Zero)
+            {
+                XFree(children);
+            }
+            IntPtr name = Marshal.StringToHGlobalAnsi(((CreateParams)createParams.GetValue(__instance, null)).ClassName);
+            ClassHint hint = new ClassHint { Name = name, Class = name };
+            XSetClassHint(x11, parent, ref hint);
+            Marshal.FreeHGlobal(name);
         }
 
         /// <summary>

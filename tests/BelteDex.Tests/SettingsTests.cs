@@ -1,10 +1,11 @@
 namespace BelteDex.Tests
 {
+    using System;
     using System.Diagnostics;
     using System.IO;
-    using System.Linq;
+    using System.Runtime.InteropServices;
+    using System.Text;
     using System.Xml;
-    using global::BelteDex.部品;
     using Microsoft.Win32;
     using Xunit;
 
@@ -13,9 +14,28 @@ namespace BelteDex.Tests
     /// </summary>
     public class SettingsTests
     {
+        [DllImport("user32.dll")]
+        private static extern IntPtr FindWindowExW(IntPtr hWndParent, IntPtr hWndChildAfter, IntPtr lpszClass, IntPtr lpszWindow);
+
+        [DllImport("user32.dll")]
+        private static extern int GetWindowText(IntPtr hWnd, StringBuilder lpStr, int nMaxCount);
+
+        /// <summary>
+        /// Whether a top-level window has the title. The task list leaves the browser's own
+        /// windows out, so every window is looked at.
+        /// </summary>
         private static bool WindowTitled(string title)
         {
-            return new BelteDexProcess().GetProcessList().Any(p => p.title == title);
+            StringBuilder text = new StringBuilder(256);
+            for (IntPtr w = FindWindowExW(IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero); w != IntPtr.Zero; w = FindWindowExW(IntPtr.Zero, w, IntPtr.Zero, IntPtr.Zero))
+            {
+                GetWindowText(w, text, text.Capacity);
+                if (text.ToString() == title)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         [Fact]

@@ -1,9 +1,10 @@
 namespace BelteDex.Tests
 {
-    using System.Collections.Generic;
+    using System;
     using System.Diagnostics;
     using System.Drawing;
     using System.Linq;
+    using System.Runtime.InteropServices;
     using System.Windows.Forms;
     using global::BelteDex.部品;
     using Pelranix.BelteDex;
@@ -45,34 +46,31 @@ namespace BelteDex.Tests
             }
         }
 
-        /// <summary>
-        /// Whether the first window is above the second in the task list, which is in stacking
-        /// order from the top.
-        /// </summary>
-        private static bool Above(string upper, string lower)
-        {
-            List<string> titles = new BelteDexProcess().GetProcessList().Select(p => p.title).ToList();
-            return titles.Contains(upper) && titles.IndexOf(upper) < titles.IndexOf(lower);
-        }
+        [DllImport("user32.dll")]
+        private static extern bool IsIconic(IntPtr hWnd);
 
         [Fact]
-        public void TaskChangeListsOtherWindowsAndBringsTheChosenOneForward()
+        public void TaskChangeListsOnlyOtherProgramsAndRestoresAMinimizedOne()
         {
-            using (Process other = Process.Start("xmessage", "-geometry +300+300 other program"))
+            using (Process other = Process.Start("xmessage", "-iconic -geometry +300+300 other program"))
             {
                 try
                 {
                     Browser.WaitFor(() => new BelteDexProcess().GetProcessList().Any(p => p.title == "xmessage"));
+                    IntPtr minimized = new BelteDexProcess().GetProcessList().First(p => p.title == "xmessage").MainWindowHandle;
+                    Assert.True(IsIconic(minimized));
                     using (Browser browser = new Browser())
                     {
                         browser.Open(Browser.Page("tasks.html", ""));
-                        Browser.WaitFor(() => Above("tasks.html", "xmessage"));
+                        Browser.WaitFor(() => browser.Ui(() => Form.ActiveForm) == browser.Form);
                         browser.Choose("その他");
                         browser.Choose("タスク切り替え");
-                        Assert.Contains("xmessage", browser.Items);
+                        // The browser's own windows are left out.
+                        Assert.Equal(new[] { "メニューに戻る", "その他に戻る", "xmessage" }, browser.Items);
                         browser.Choose("xmessage");
                         Browser.WaitFor(() => browser.Received.Contains("SuspendBrowser(NULL)\n"));
-                        Browser.WaitFor(() => Above("xmessage", "tasks.html"));
+                        // It is restored and takes the activation from the browser.
+                        Browser.WaitFor(() => !IsIconic(minimized) && browser.Ui(() => Form.ActiveForm) == null);
                     }
                 }
                 finally
