@@ -75,20 +75,6 @@ static void ask_window_manager(Display *d, Window w, const char *request, long l
     XSendEvent(d, DefaultRootWindow(d), False, SubstructureRedirectMask | SubstructureNotifyMask, &event);
 }
 
-static int has_wm_state(Display *d, Window w)
-{
-    Atom type;
-    int format;
-    unsigned long items, after;
-    unsigned char *value = NULL;
-    Atom wmState = XInternAtom(d, "WM_STATE", False);
-    XGetWindowProperty(d, w, wmState, 0, 0, False, AnyPropertyType, &type, &format, &items, &after, &value);
-    if (value != NULL) {
-        XFree(value);
-    }
-    return type == wmState;
-}
-
 /* The window's WM_STATE (NormalState, IconicState, ...), or -1 when it has none. */
 static long wm_state(Display *d, Window w)
 {
@@ -106,6 +92,11 @@ static long wm_state(Display *d, Window w)
         XFree(value);
     }
     return state;
+}
+
+static int has_wm_state(Display *d, Window w)
+{
+    return wm_state(d, w) != -1;
 }
 
 /* Whether the window's _NET_WM_STATE holds the state. */

@@ -136,8 +136,8 @@ namespace Mono.WebKit
         /// </summary>
         private static void WndProc(WebBrowserBase __instance, ref Message m)
         {
-            WebBrowser engine = Engine(__instance);
-            Element field = m.Msg != WM_CHAR || engine == null || engine.Page == null ? null : engine.Page.Active as Element;
+            WebBrowser engine = m.Msg == WM_CHAR ? Engine(__instance) : null;
+            Element field = engine == null || engine.Page == null ? null : engine.Page.Active as Element;
             if (field != null)
             {
                 field.TypeKey((char)m.WParam.ToInt32());
