@@ -6,6 +6,8 @@
 // field). It also makes HtmlElement.OffsetParent null where the engine's is, as on Windows;
 // Mono wraps the null, so a walk up the offset parents never ends. And it gives a form's window
 // the class name its CreateParams asked for, which Mono leaves out and the user32 stand-in reads.
+// SystemInformation's frame border and caption height are read from the window manager's frame,
+// as on Windows they match the frame that a resizable window has; Mono answers fixed sizes.
 namespace Mono.WebKit
 {
     using System;
@@ -22,6 +24,7 @@ namespace Mono.WebKit
     {
         private const int OLECMDID_OPTICAL_ZOOM = 63;
         private const int WM_CHAR = 0x0102;
+        private const int WS_THICKFRAME = 0x00040000;
 
         public const string PRINT_FILE = "BelteDexPrint.txt";
 
@@ -29,6 +32,7 @@ namespace Mono.WebKit
         private static readonly FieldInfo element = typeof(HtmlElement).GetField("element", BindingFlags.NonPublic | BindingFlags.Instance);
         private static readonly PropertyInfo createParams = typeof(Control).GetProperty("CreateParams", BindingFlags.NonPublic | BindingFlags.Instance);
         private static readonly FieldInfo display = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("DisplayHandle", BindingFlags.NonPublic | BindingFlags.Static);
+        private static readonly MethodInfo frameExtents = display == null ? null : display.DeclaringType.GetMethod("FrameExtents", BindingFlags.NonPublic | BindingFlags.Static);
 
         public static void Apply()
         {
@@ -40,6 +44,8 @@ namespace Mono.WebKit
             Prefix(harmony, typeof(System.Windows.Forms.WebBrowser).GetMethod("Print"), "Print");
             Prefix(harmony, typeof(HtmlElement).GetProperty("OffsetParent").GetGetMethod(), "OffsetParent");
             Prefix(harmony, typeof(WebBrowserBase).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance), "WndProc");
+            Prefix(harmony, typeof(SystemInformation).GetProperty("FrameBorderSize").GetGetMethod(), "FrameBorderSize");
+            Prefix(harmony, typeof(SystemInformation).GetProperty("CaptionHeight").GetGetMethod(), "CaptionHeight");
             harmony.Patch(typeof(Control).GetMethod("CreateHandle", BindingFlags.NonPublic | BindingFlags.Instance), null, new HarmonyMethod(typeof(Bridge).GetMethod("CreateHandle", BindingFlags.NonPublic | BindingFlags.Static)));
         }
 
@@ -142,6 +148,54 @@ namespace Mono.WebKit
             {
                 field.TypeKey((char)m.WParam.ToInt32());
             }
+        }
+
+        private static bool FrameBorderSize(ref System.Drawing.Size __result)
+        {
+            int[] frame = Frame();
+            if (frame == null)
+            {
+                return true;
+            }
+            __result = new System.Drawing.Size(frame[0], frame[3]);
+            return false;
+        }
+
+        private static bool CaptionHeight(ref int __result)
+        {
+            int[] frame = Frame();
+            if (frame == null)
+            {
+                return true;
+            }
+            __result = frame[2] - frame[3];
+            return false;
+        }
+
+        /// <summary>
+        /// The left, right, top and bottom of the window manager's frame around the first open
+        /// form that has a sizing frame (WS_THICKFRAME), or null until one is framed.
+        /// </summary>
+        private static int[] Frame()
+        {
+            foreach (Form form in Application.OpenForms)
+            {
+                IntPtr root, parent, children;
+                int count;
+                if (frameExtents == null || !form.IsHandleCreated || (((CreateParams)createParams.GetValue(form, null)).Style & WS_THICKFRAME) == 0
+                    || XQueryTree((IntPtr)display.GetValue(null), form.Handle, out root, out parent, out children, out count) == 0)
+                {
+                    continue;
+                }
+                if (children != IntPtr.Zero)
+                {
+                    XFree(children);
+                }
+                object borders = frameExtents.Invoke(null, new object[] { parent });
+                int[] frame = Array.ConvertAll(new[] { "left", "right", "top", "bottom" }, side => (int)borders.GetType().GetField(side).GetValue(borders));
+                return Array.TrueForAll(frame, side => side == 0) ? null : frame;
+            }
+            return null;
         }
 
         [DllImport("libX11")]

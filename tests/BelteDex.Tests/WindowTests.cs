@@ -28,9 +28,11 @@ namespace BelteDex.Tests
                 BelteDexMainForm form = browser.Form;
                 Assert.True(form.petecur.VisibleFlag);
                 Point expected = new Point(form.pelranixCurX + form.pelranixScrX, form.pelranixCurY + form.pelranixScrY);
-                // The element sits one line down in the page, 8 px in from its margin.
+                // The element sits one line down in the page, 8 px in from its margin, and the frame
+                // lands on it on the screen.
                 Assert.Equal(8, form.pelranixCurX);
                 Assert.Equal(24, form.pelranixCurY);
+                Assert.Equal(browser.Ui(() => form.Controls.OfType<WebBrowser>().Single().PointToScreen(new Point(8, 24))), expected);
                 Browser.WaitFor(() => browser.Ui(() => form.petecur.Location) == expected);
 
                 // Another window taking the focus parks the frame.
