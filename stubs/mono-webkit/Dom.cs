@@ -770,6 +770,10 @@ namespace Mono.WebKit
                 {
                     return element.GetAttribute("checked") == "true" ? "(*)" : "( )";
                 }
+                if (type == "password")
+                {
+                    return "[" + new string('*', element.GetAttribute("value").Length) + "]";
+                }
                 return "[" + element.GetAttribute("value") + "]";
             case "select":
                 return "[" + string.Join(",", Chosen(node).Select(o => Fold(o.InnerText))) + " v]";
