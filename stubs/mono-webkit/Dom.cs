@@ -434,7 +434,8 @@ namespace Mono.WebKit
     public class Document : Node, IDocument
     {
         /// <summary>
-        /// Page pixels per character cell at the medium font size; the body keeps an 8 px margin.
+        /// Page pixels per character cell at the medium font size (a wide East Asian character
+        /// takes two cells); the body keeps an 8 px margin.
         /// </summary>
         public const int CharWidth = 8;
         public const int LineHeight = 16;
@@ -609,7 +610,7 @@ namespace Mono.WebKit
             {
                 Layout();
                 double scale = Scale;
-                int width = lines.Count == 0 ? 0 : lines.Max(l => l.Length);
+                int width = lines.Count == 0 ? 0 : lines.Max(l => Columns(l));
                 return new Size(2 * Margin + (int)(width * CharWidth * scale), 2 * Margin + (int)(lines.Count * LineHeight * scale));
             }
         }
@@ -722,7 +723,7 @@ namespace Mono.WebKit
                 built.Add(new StringBuilder());
             }
             int startLine = built.Count - 1;
-            int startColumn = built[startLine].Length;
+            int startColumn = Columns(built[startLine].ToString());
             string control = Control(node);
             if (control != null)
             {
@@ -740,12 +741,21 @@ namespace Mono.WebKit
                 }
             }
             int endLine = built.Count - 1;
-            int width = endLine == startLine ? built[endLine].Length - startColumn : built.Skip(startLine).Max(b => b.Length);
+            int width = endLine == startLine ? Columns(built[endLine].ToString()) - startColumn : built.Skip(startLine).Max(b => Columns(b.ToString()));
             boxes[node] = new Rectangle(endLine == startLine ? startColumn : 0, startLine, Math.Max(width, 1), endLine - startLine + 1);
             if (block && built[built.Count - 1].Length > 0)
             {
                 built.Add(new StringBuilder());
             }
+        }
+
+        /// <summary>
+        /// The cells a text takes.
+        /// </summary>
+        internal static int Columns(string text)
+        {
+            return text.Sum(c => c >= 0x1100 && c <= 0x115F || c >= 0x2E80 && c <= 0xA4CF || c >= 0xAC00 && c <= 0xD7A3
+                || c >= 0xF900 && c <= 0xFAFF || c >= 0xFE30 && c <= 0xFE4F || c >= 0xFF00 && c <= 0xFF60 || c >= 0xFFE0 && c <= 0xFFE6 ? 2 : 1);
         }
 
         /// <summary>

@@ -8,6 +8,7 @@ namespace Mono.WebKit
     using System;
     using System.Collections.Generic;
     using System.Drawing;
+    using System.Globalization;
     using System.IO;
     using System.Net;
     using System.Text;
@@ -332,7 +333,12 @@ namespace Mono.WebKit
                     float y = (float)((Document.Margin + i * Document.LineHeight * fontScale - page.Scroll.Y) * scale);
                     if (y > -Document.LineHeight * fontScale * scale && y < Height)
                     {
-                        TextRenderer.DrawText(e.Graphics, lines[i], font, new Point((int)((Document.Margin - page.Scroll.X) * scale), (int)y), Color.Black, TextFormatFlags.NoPadding);
+                        // Each character is drawn at its cells, where the layout placed it.
+                        TextElementEnumerator text = StringInfo.GetTextElementEnumerator(lines[i]);
+                        for (int column = 0; text.MoveNext(); column += Document.Columns(text.GetTextElement()))
+                        {
+                            TextRenderer.DrawText(e.Graphics, text.GetTextElement(), font, new Point((int)((Document.Margin + column * Document.CharWidth * fontScale - page.Scroll.X) * scale), (int)y), Color.Black, TextFormatFlags.NoPadding);
+                        }
                     }
                 }
             }
