@@ -180,16 +180,11 @@ namespace Mono.WebKit
         {
             foreach (Form form in Application.OpenForms)
             {
-                IntPtr root, parent, children;
-                int count;
+                IntPtr parent = IntPtr.Zero;
                 if (frameExtents == null || !form.IsHandleCreated || (((CreateParams)createParams.GetValue(form, null)).Style & WS_THICKFRAME) == 0
-                    || XQueryTree((IntPtr)display.GetValue(null), form.Handle, out root, out parent, out children, out count) == 0)
+                    || (parent = TopLevel((IntPtr)display.GetValue(null), form)) == IntPtr.Zero)
                 {
                     continue;
-                }
-                if (children != IntPtr.Zero)
-                {
-                    XFree(children);
                 }
                 object borders = frameExtents.Invoke(null, new object[] { parent });
                 int[] frame = Array.ConvertAll(new[] { "left", "right", "top", "bottom" }, side => (int)borders.GetType().GetField(side).GetValue(borders));
@@ -219,21 +214,34 @@ namespace Mono.WebKit
         /// </summary>
         private static void CreateHandle(Control __instance)
         {
-            IntPtr root, parent, children;
-            int count;
             IntPtr x11 = !(__instance is Form) || display == null ? IntPtr.Zero : (IntPtr)display.GetValue(null);
-            if (x11 == IntPtr.Zero || XQueryTree(x11, __instance.Handle, out root, out parent, out children, out count) == 0)
+            IntPtr parent = x11 == IntPtr.Zero ? IntPtr.Zero : TopLevel(x11, __instance);
+            if (parent == IntPtr.Zero)
             {
                 return;
-            }
-            if (children != IntPtr.Zero)
-            {
-                XFree(children);
             }
             IntPtr name = Marshal.StringToHGlobalAnsi(((CreateParams)createParams.GetValue(__instance, null)).ClassName);
             ClassHint hint = new ClassHint { Name = name, Class = name };
             XSetClassHint(x11, parent, ref hint);
             Marshal.FreeHGlobal(name);
+        }
+
+        /// <summary>
+        /// A form's top-level window, the parent of Mono's client window, or zero.
+        /// </summary>
+        private static IntPtr TopLevel(IntPtr x11, Control form)
+        {
+            IntPtr root, parent, children;
+            int count;
+            if (XQueryTree(x11, form.Handle, out root, out parent, out children, out count) == 0)
+            {
+                return IntPtr.Zero;
+            }
+            if (children != IntPtr.Zero)
+            {
+                XFree(children);
+            }
+            return parent;
         }
 
         /// <summary>
