@@ -246,6 +246,9 @@ namespace BelteDex.Tests
                 browser.Choose("リンク");
                 browser.Choose("back");
                 Browser.WaitFor(() => browser.Received.Contains("StudyUrl(study1.html\t" + first + ")\n"));
+                // The browser takes the answer on its next 100 ms read poll. A request sent before
+                // that shares the area with it, and one of the two answers goes to the other thread.
+                Thread.Sleep(500);
                 browser.Choose("URL候補");
                 Browser.WaitFor(() => browser.Items.Length >= 3);
                 Assert.Equal(new[] { "メニューに戻る", "study1.html", "study2.html" }, browser.Items.Take(3));
