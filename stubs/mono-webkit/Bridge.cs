@@ -7,7 +7,8 @@
 // Mono wraps the null, so a walk up the offset parents never ends. And it gives a form's window
 // the class name its CreateParams asked for, which Mono leaves out and the user32 stand-in reads.
 // SystemInformation's frame border and caption height are read from the window manager's frame,
-// as on Windows they match the frame that a resizable window has; Mono answers fixed sizes.
+// as on Windows they match the frame that a resizable window has; Mono answers fixed sizes. A
+// DrawMode.Normal ListBox keeps the row height of its font, as on Windows, when it is given one.
 namespace Mono.WebKit
 {
     using System;
@@ -46,6 +47,7 @@ namespace Mono.WebKit
             Prefix(harmony, typeof(WebBrowserBase).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance), "WndProc");
             Prefix(harmony, typeof(SystemInformation).GetProperty("FrameBorderSize").GetGetMethod(), "FrameBorderSize");
             Prefix(harmony, typeof(SystemInformation).GetProperty("CaptionHeight").GetGetMethod(), "CaptionHeight");
+            Prefix(harmony, typeof(ListBox).GetProperty("ItemHeight").GetSetMethod(), "ItemHeight");
             harmony.Patch(typeof(Control).GetMethod("CreateHandle", BindingFlags.NonPublic | BindingFlags.Instance), null, new HarmonyMethod(typeof(Bridge).GetMethod("CreateHandle", BindingFlags.NonPublic | BindingFlags.Static)));
         }
 
@@ -170,6 +172,15 @@ namespace Mono.WebKit
             }
             __result = frame[2] - frame[3];
             return false;
+        }
+
+        /// <summary>
+        /// On Windows the rows of a DrawMode.Normal list follow its font, whatever ItemHeight it is
+        /// given. Mono keeps a given height, so a larger font overlapped its rows.
+        /// </summary>
+        private static bool ItemHeight(ListBox __instance)
+        {
+            return __instance.DrawMode != DrawMode.Normal;
         }
 
         /// <summary>

@@ -176,6 +176,8 @@ namespace BelteDex.Tests
                 ListBox menu = browser.Find<ListBox>("listBoxMenu");
                 Assert.Equal(12.5f, browser.Ui(() => menu.Font.Size));
                 Assert.True(browser.Ui(() => menu.Font.Bold));
+                // Its rows grow with the font, so the larger text does not overlap.
+                Assert.True(browser.Ui(() => menu.GetItemHeight(0) >= menu.Font.Height));
 
                 // A command whose argument cannot be read, or one the browser does not know, is
                 // refused or ignored without stopping the next one.
