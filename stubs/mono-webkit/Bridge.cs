@@ -7,8 +7,9 @@
 // Mono wraps the null, so a walk up the offset parents never ends. And it gives a form's window
 // the class name its CreateParams asked for, which Mono leaves out and the user32 stand-in reads.
 // SystemInformation's frame border and caption height are read from the window manager's frame,
-// as on Windows they match the frame that a resizable window has; Mono answers fixed sizes. A
-// DrawMode.Normal ListBox keeps the row height of its font, as on Windows, when it is given one.
+// as on Windows they match the frame that a resizable window has; Mono answers fixed sizes. The
+// rows of a DrawMode.Normal ListBox keep to its font's height, as on Windows, whatever ItemHeight
+// it is given.
 namespace Mono.WebKit
 {
     using System;
