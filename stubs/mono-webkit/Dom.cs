@@ -297,7 +297,9 @@ namespace Mono.WebKit
 
         /// <summary>
         /// A link navigates to its href, a submit button submits its form by GET, and a radio
-        /// button or checkbox changes its checked state.
+        /// button or checkbox changes its checked state. A link or form whose target names
+        /// another window asks the host for a new window first; unless the host cancels it, the
+        /// page opens here, as this engine has one view.
         /// </summary>
         public void DoClick()
         {
@@ -306,6 +308,10 @@ namespace Mono.WebKit
             string href = node.GetAttributeValue("href", null);
             if ((node.Name == "a" || node.Name == "area") && href != null)
             {
+                if (document.NewWindowCancelled(node))
+                {
+                    return;
+                }
                 document.Navigate(HtmlEntity.DeEntitize(href));
             }
             else if (node.Name == "input" && type == "checkbox")
@@ -335,7 +341,7 @@ namespace Mono.WebKit
         /// </summary>
         internal void Submit(HtmlNode form)
         {
-            if (form == null)
+            if (form == null || document.NewWindowCancelled(form))
             {
                 return;
             }
@@ -512,6 +518,15 @@ namespace Mono.WebKit
         internal ElementList List(IEnumerable<HtmlNode> nodes)
         {
             return new ElementList(nodes.Where(n => n.NodeType == HtmlNodeType.Element).Select(n => (Element)Wrap(n)));
+        }
+
+        /// <summary>
+        /// True when the node's target names another window and the host cancels that window.
+        /// </summary>
+        internal bool NewWindowCancelled(HtmlNode node)
+        {
+            string target = node.GetAttributeValue("target", "").ToLowerInvariant();
+            return target != "" && target != "_self" && target != "_parent" && target != "_top" && browser.NewWindowCancelled();
         }
 
         internal void Navigate(string href)

@@ -205,6 +205,14 @@ namespace Mono.WebKit
             Go(index, relative);
         }
 
+        /// <summary>
+        /// Asks the host whether a page may open in a new window; true when the host cancels it.
+        /// </summary>
+        internal bool NewWindowCancelled()
+        {
+            return CreateNewWindow != null && CreateNewWindow(this, new CreateNewWindowEventArgs(false));
+        }
+
         public void Go(string url)
         {
             Go(url, LoadFlags.None);
