@@ -43,6 +43,12 @@ namespace BelteDex.Tests
                 browser.Choose("Go there");
                 Browser.WaitFor(() => browser.Address == target);
                 Browser.WaitFor(() => browser.Received.Contains("StudyUrl(target.html\t" + target + ")\n"));
+
+                // A link that names another window opens its address here.
+                browser.Open(Browser.Page("window.html", "<a href=\"target.html\" target=\"other\">New window</a>"));
+                browser.Choose("リンク");
+                browser.Choose("New window");
+                Browser.WaitFor(() => browser.Address == target);
             }
         }
 
@@ -95,12 +101,16 @@ namespace BelteDex.Tests
         [Fact]
         public void SelectReturnPutsBackTheSelectedOption()
         {
-            string url = Browser.Page("select.html", "<select><option>一</option><option selected>二</option><option>三</option></select>");
+            string url = Browser.Page("select.html", "<select></select><select><option>一</option><option selected>二</option><option>三</option></select>");
             using (Browser browser = new Browser())
             {
                 browser.Open(url);
                 browser.Choose("選択項目");
+                // A select without options lists only the return rows, and they work.
                 browser.Choose("セレクト1");
+                Assert.Equal(new[] { "メニューに戻る", "選択項目に戻る" }, browser.Items);
+                browser.Choose("選択項目に戻る");
+                browser.Choose("セレクト2");
                 ListBox list = browser.Shown;
                 // Scanning onto an option previews it.
                 browser.Ui(() => list.SelectedIndex = 4);

@@ -34,6 +34,16 @@ namespace BelteDex.Tests
                 Assert.Equal(24, form.pelranixCurY);
                 Assert.Equal(browser.Ui(() => form.Controls.OfType<WebBrowser>().Single().PointToScreen(new Point(8, 24))), expected);
                 Browser.WaitFor(() => browser.Ui(() => form.petecur.Location) == expected);
+                // Painting part of the frame, as when another window uncovers it, keeps its edges
+                // at the window's sides.
+                Size size = browser.Ui(() => form.petecur.ClientSize);
+                using (Bitmap bitmap = new Bitmap(size.Width, size.Height))
+                using (Graphics graphics = Graphics.FromImage(bitmap))
+                {
+                    browser.Ui(() => form.petecur.CurWinPaint(new PaintEventArgs(graphics, new Rectangle(4, 4, 8, 8))));
+                    Assert.Equal(Color.FromArgb(255, 0, 255).ToArgb(), bitmap.GetPixel(0, 0).ToArgb());
+                    Assert.Equal(Color.Black.ToArgb(), bitmap.GetPixel(4, 4).ToArgb());
+                }
 
                 // Another window taking the focus parks the frame.
                 Form other = browser.Ui(() => new Form());

@@ -99,13 +99,14 @@ namespace BelteDex
 
         public void    CurWinPaint(System.Windows.Forms.PaintEventArgs e)
         {
-            // Fills the clip rectangle black, which the colour key in Load makes transparent, then
-            // draws the four 2-pixel edges inside it.
-            Rectangle rect = e.ClipRectangle;
+            // Fills the window black, which the colour key in Load makes transparent, then draws
+            // the four 2-pixel edges along its sides.
+            Rectangle rect = this.ClientRectangle;
 
             Color bgc = Color.FromArgb(0, 0, 0);
             Brush bgb = new SolidBrush(bgc);
             e.Graphics.FillRectangle(bgb, rect);
+            bgb.Dispose();
 
             Color c = Color.FromArgb(255, 0, 255);
             // When hidden the edges are drawn black too, so the whole window turns transparent
@@ -128,6 +129,7 @@ namespace BelteDex
 
             //右辺
             e.Graphics.FillRectangle(b, rect.Right - 2, rect.Top + 2, 2, rect.Height - 4);
+            b.Dispose();
         }
 
         public void MoveCurWin(int X, int Y, int nWidth, int nHeight)

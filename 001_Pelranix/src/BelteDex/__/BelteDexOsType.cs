@@ -106,13 +106,13 @@ namespace BelteDex.部品 {
 				         return WINXP;
 			          }
 			          break;
-			        // Only 6.0 and 6.1 are recognised; Windows 8 and later (6.2 or 10.x) fall
-			        // through to WINUNSUP and so report as before Vista.
+			        // 6.1 and later count as Seven: Windows 8 and later report 6.2 or 6.3 to a
+			        // program without a compatibility manifest, as this one is.
 			        case 6:      // Windows Vista or Window7
 			          if (OSInfo.Version.Minor == 0){
 				          return WINVISTA;
 			          }
-			          if (OSInfo.Version.Minor == 1){
+			          if (OSInfo.Version.Minor >= 1){
 				         return WINSEVEN;
 			          }
 			          break;			    

@@ -3460,11 +3460,11 @@ namespace Pelranix.BelteDex
                 selectOptionStatus.Add("false");
             }
 
+            selectOptionIndex = -1;
+            saveSelectTag = select;
             if(select.Children.Count == 0) {
                 return;
             }
-            selectOptionIndex = -1;
-            saveSelectTag = select;
             int index = 0;
             foreach (HtmlElement option in select.Children)
             {
@@ -4269,8 +4269,8 @@ namespace Pelranix.BelteDex
                 {
                     this.NewWindowHtmlElement.SetAttribute("target", "_self");
                 }
-                // Uses the element's visible text as the address.
-                this.webBrowser1.Url = new System.Uri(this.NewWindowHtmlElement.InnerText);
+                // The link's address opens in this window.
+                this.webBrowser1.Url = new System.Uri(this.webBrowser1.Url, this.NewWindowHtmlElement.GetAttribute("href"));
                 this.NewWindowHtmlElement = null;
             }
         }

@@ -219,8 +219,7 @@ namespace Pelranix.BelteDex.parts
                 string s = sr.ReadLine();
                 if (s.IndexOf("URL=") == 0)
                 {
-                    // Replace drops every "URL=" in the line, not only the leading one.
-                    string url = s.Replace("URL=", "");
+                    string url = s.Substring("URL=".Length);
                     string title = fileInfo.Name.Replace(fileInfo.Extension, "");
                     sr.Close();
                     sr.Dispose();
