@@ -229,6 +229,7 @@ namespace Pelranix.Common.CommonMemory
         {
             // A second call before SuspendReadInfinite leaves two threads polling the same area.
             System.Threading.Thread thread = new System.Threading.Thread(MemReadThreadInfinite);
+            thread.IsBackground = true;
             thread.Start(readCallback);
         }
 
