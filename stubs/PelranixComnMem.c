@@ -1,6 +1,6 @@
 /*
  * Stand-in for PelranixComnMem.dll, the native shared-memory library that WelbeVio
- * (002_PelranixCommonCommonMemory) imports. Built with gcc into libPelranixComnMem.so, which Mono
+ * (PelranixCommonCommonMemory) imports. Built with gcc into libPelranixComnMem.so, which Mono
  * loads from the exe's folder in place of the DLL.
  *
  * An id names one duplex area in POSIX shared memory ("/PelranixComnMem.<id>"). The first process
