@@ -31,18 +31,18 @@ namespace Pelranix.Common.CommonMemory
         /// Both flags are plain fields read by polling threads without locking. A change is only
         /// picked up at the next loop check.
         /// </summary>
-        private bool fourceExit = false;
+        private bool forceExit = false;
         private bool pollingSuspend = false;
 
         protected bool ForceExit
         {
             set 
             {
-                this.fourceExit = value;
+                this.forceExit = value;
             }
             get 
             {
-                return this.fourceExit;
+                return this.forceExit;
             }
         }
 
@@ -144,12 +144,12 @@ namespace Pelranix.Common.CommonMemory
         /// </summary>
         protected bool MemWriteRetry(string writeData)
         {
-            return MemWriteRetry(writeData, writeRetryCount, writeRetryWaitTime);;
+            return MemWriteRetry(writeData, writeRetryCount, writeRetryWaitTime);
         }
 
         protected bool MemWriteRetry(string writeData, int retryCount, int retryWaitTime)
         {
-            //1階クリアしておかないと,書こうとしても書けない可能性（COMNMEMの仕様）がある
+            //1回クリアしておかないと,書こうとしても書けない可能性（COMNMEMの仕様）がある
             MemClear();
 
             bool result = false;
@@ -290,9 +290,7 @@ namespace Pelranix.Common.CommonMemory
         /// </summary>
         protected int MemRead(ref StringBuilder readData)
         {
-            int result = comnMem.Read(readData, readData.Capacity, this.ExclusiveTimeRead);
-
-            return result;
+            return comnMem.Read(readData, readData.Capacity, this.ExclusiveTimeRead);
         }
 
         public int ReadRetryWaitTime

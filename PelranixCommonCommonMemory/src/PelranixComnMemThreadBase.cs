@@ -56,8 +56,7 @@ namespace Pelranix.Common.CommonMemory
         //
         public bool SyncMemWrite(string writeData)
         {
-            bool result = MemWriteRetry(writeData);
-            return result;
+            return MemWriteRetry(writeData);
         }
 
         //

@@ -77,23 +77,17 @@ namespace Pelranix.Common.CommonMemory
 
         public bool InitCheck()
         {
-            bool result = PelranixMemInitCheck();
-
-            return result;
+            return PelranixMemInitCheck();
         }
 
         public bool Init()
         {
-            bool result = PelranixMemInit();
-
-            return result;
+            return PelranixMemInit();
         }
 
         public bool Finish()
         {
-            bool result = PelranixMemFinish();
-
-            return result;
+            return PelranixMemFinish();
         }
 
         public int Create(string id)
@@ -116,30 +110,22 @@ namespace Pelranix.Common.CommonMemory
 
         public bool Release()
         {
-            bool result = PelranixMemRelease(handler);
-
-            return result;
+            return PelranixMemRelease(handler);
         }
 
         public int GetMemSizeRead()
         {
-            int result = PelranixGetMemSizeRead(handler);
-
-            return result;
+            return PelranixGetMemSizeRead(handler);
         }
 
         public int GetMemSizeWrite()
         {
-            int result = PelranixGetMemSizeWrite(handler);
-
-            return result;
+            return PelranixGetMemSizeWrite(handler);
         }
 
         public int Read(StringBuilder readData, int readSize)
         {
-            int result = PelranixMemRead(handler, readData, readSize);
-
-            return result;
+            return PelranixMemRead(handler, readData, readSize);
         }
 
         /// <summary>
@@ -164,9 +150,7 @@ namespace Pelranix.Common.CommonMemory
 
         public int Write(string writeData, bool overWrite)
         {
-            int result = PelranixMemWrite(handler, writeData, overWrite);
-
-            return result;
+            return PelranixMemWrite(handler, writeData, overWrite);
         }
 
         /// <summary>
@@ -190,9 +174,7 @@ namespace Pelranix.Common.CommonMemory
 
         public bool Append(string writeData)
         {
-            bool result = PelranixMemAppend(handler, writeData);
-
-            return result;
+            return PelranixMemAppend(handler, writeData);
         }
 
         /// <summary>
@@ -200,9 +182,7 @@ namespace Pelranix.Common.CommonMemory
         /// </summary>
         public bool Append(string writeData, int waitTime)
         {
-            bool result = PelranixMemAppendEx(handler, writeData, waitTime);
-
-            return result;
+            return PelranixMemAppendEx(handler, writeData, waitTime);
         }
     }
 }
