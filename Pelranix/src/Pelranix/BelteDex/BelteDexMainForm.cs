@@ -122,32 +122,32 @@ namespace Pelranix.BelteDex
         public global::BelteDex.BelteDexCurWin petecurP = new global::BelteDex.BelteDexCurWin();
 
         /// <summary>
-        /// 座標計算用/カーソルの固定位置X（以下固定位置XのX/bの時にbの固定位置左の証）、IEのフォームからの距離
+        /// 座標計算用/カーソルの固定位置X、IEのフォームからの距離
         /// </summary>
         public int pelranixCurX = 0;
 
         /// <summary>
-        /// 座標計算用/Binds カーソルの固定位置X、IEのフォームからの距離
+        /// 座標計算用/カーソルの固定位置Y、IEのフォームからの距離
         /// </summary>
         public int pelranixCurY = 0;
 
         /// <summary>
-        /// 座標計算用/Binds IEによって変動する以下IE座標X/bの時にbの固定位置左の証、IEのフォームからの距離
+        /// 座標計算用/IEによって変動するIE座標X、IEのフォームからの距離
         /// </summary>
         public int pelranixScrX = 0;
 
         /// <summary>
-        /// 座標計算用/Binds IEによって変動するIE座標Y、IEのフォームからの距離
+        /// 座標計算用/IEによって変動するIE座標Y、IEのフォームからの距離
         /// </summary>
         public int pelranixScrY = 0;
 
         /// <summary>
-        /// 座標計算用/Binds カーソルの幅
+        /// 座標計算用/カーソルの幅
         /// </summary>
         public int pelranixCurW = 0;
 
         /// <summary>
-        /// 座標計算用/Binds カーソルの高さ
+        /// 座標計算用/カーソルの高さ
         /// </summary>
         public int pelranixCurH = 0;
 
@@ -286,8 +286,8 @@ namespace Pelranix.BelteDex
             int inscanSpeed = BelteDexConfig.GetConfigInt("InitParam.ScanSpeed", DEFAULT_SCANSPEED);
             SetScanSpeed(inscanSpeed);
 
-            int inscanTimerWate = BelteDexConfig.GetConfigInt("InitParam.ScanTimerWait", DEFAULT_SCAN_TIMER_WAIT);
-            SetScanTimerWait(inscanTimerWate);
+            int inscanTimerWait = BelteDexConfig.GetConfigInt("InitParam.ScanTimerWait", DEFAULT_SCAN_TIMER_WAIT);
+            SetScanTimerWait(inscanTimerWait);
 
             int inscanTimerSameGroup = BelteDexConfig.GetConfigInt("InitParam.TimerSameGroup", DEFAULT_TIMER_SAMEGROUP);
             SetScanTimerSameGroup(inscanTimerSameGroup);
@@ -489,7 +489,7 @@ namespace Pelranix.BelteDex
         {
             // Ctrl plus the tilde/backquote key toggles the debug panel. The mask test allows
             // Shift or Alt to be held as well.
-            if (((int)Keys.Control == ((int)e.Modifiers & (int)Keys.Control)) &&
+            if ((Keys.Control == (e.Modifiers & Keys.Control)) &&
                 e.KeyCode == Keys.Oemtilde)
             {
                 SetDebugMode(!debugMode);
@@ -498,7 +498,7 @@ namespace Pelranix.BelteDex
 
         private void webBrowser1_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
         {
-            if (((int)Keys.Control == ((int)e.Modifiers & (int)Keys.Control)) &&
+            if ((Keys.Control == (e.Modifiers & Keys.Control)) &&
                 e.KeyCode == Keys.Oemtilde)
             {
                 SetDebugMode(!debugMode);
@@ -744,7 +744,7 @@ namespace Pelranix.BelteDex
                 if (document.Body.Style != null)
                 {
                     // Bodyのスタイルのzoomスタイル変更
-                    string style = document.Body.Style.ToString();
+                    string style = document.Body.Style;
                     // The zoom style is appended only when the exact style text is not already
                     // present, so repeated loads do not stack the same rule.
                     int i0 = style.IndexOf(sf);
@@ -1114,7 +1114,7 @@ namespace Pelranix.BelteDex
             {
                 return;
             }
-            string urlCandidate = urlCandidateList[index].Url.ToString();
+            string urlCandidate = urlCandidateList[index].Url;
             this.labelUrl.Text = urlCandidate;
         }
 
@@ -1250,10 +1250,10 @@ namespace Pelranix.BelteDex
         /// <param name="e"></param>
         private void btnTimerWait_Click(object sender, EventArgs e)
         {
-            int inscanTimerWate = 0;
+            int inscanTimerWait = 0;
             try
             {
-                inscanTimerWate = Convert.ToInt32(this.textTimerWait.Text);
+                inscanTimerWait = Convert.ToInt32(this.textTimerWait.Text);
             }
             catch (Exception ex)
             {
@@ -1262,7 +1262,7 @@ namespace Pelranix.BelteDex
             }
 
             // Same 100 ms unit as the scan speed box, so 20 becomes a 2000 ms pause.
-            SetScanTimerWait(inscanTimerWate * DEFAULT_URLCANDIDATE_COUNT);
+            SetScanTimerWait(inscanTimerWait * DEFAULT_URLCANDIDATE_COUNT);
         }
 
         /// <summary>
@@ -2577,7 +2577,7 @@ namespace Pelranix.BelteDex
                 return;
             }
 
-            string url = urlCandidateList[index].Url.ToString();
+            string url = urlCandidateList[index].Url;
             try
             {
                 this.webBrowser1.Url = new System.Uri(url);
@@ -2784,10 +2784,10 @@ namespace Pelranix.BelteDex
             // brought forward.
             Thread.Sleep(1000);
 
-            global::BelteDex.部品.BelteDexProcess pbp = new global::BelteDex.部品.BelteDexProcess();
+            global::BelteDex.部品.BelteDexProcess belteDexProcess = new global::BelteDex.部品.BelteDexProcess();
             // Task rows follow the fixed sub-function rows, which are padded with nulls in
             // taskCandidateList, so the list index selects the process directly.
-            pbp.TaskChange(taskCandidateList[index]);
+            belteDexProcess.TaskChange(taskCandidateList[index]);
             log.Debug("タスク名 = " + taskCandidateList[index].title);
 
             if (currentMenu.SelectedNextAction == MenuInfo.NextAction.Invalid || currentMenu.SelectedNextAction == MenuInfo.NextAction.GoTopMenu)
@@ -3362,13 +3362,13 @@ namespace Pelranix.BelteDex
             int leftWidth = webBrowser1.Left;
             //------生成開始
             this.urlLabel.Top = this.debugMode ? this.panelDebug.Bottom : 0;
-            this.urlLabel.Width = (int)this.ClientSize.Width - leftWidth;
+            this.urlLabel.Width = this.ClientSize.Width - leftWidth;
             this.urlLabel.Left = leftWidth;
 
             webBrowser1.Top = urlLabel.Bottom + 1;
-            webBrowser1.Width = (int)this.ClientSize.Width - leftWidth;
+            webBrowser1.Width = this.ClientSize.Width - leftWidth;
             // The browser fills the client height below the 18 px address label.
-            webBrowser1.Height = (int)this.ClientSize.Height - webBrowser1.Top;
+            webBrowser1.Height = this.ClientSize.Height - webBrowser1.Top;
             //------生成終了
 
 
@@ -3484,7 +3484,7 @@ namespace Pelranix.BelteDex
                     // The attribute is lower-cased so later checks compare plain "true" and
                     // "false". An option without the attribute stores "false".
                     string selected = option.GetAttribute("selected").ToLower();
-                    selectOptionStatus.Add(option.GetAttribute("selected").ToLower());
+                    selectOptionStatus.Add(selected);
                 }
                 else
                 {
@@ -3500,7 +3500,7 @@ namespace Pelranix.BelteDex
                         listBox.Items.Add(text);
                         selectOptionList.Add(opt);
                         string selected = opt.GetAttribute("selected").ToLower();
-                        selectOptionStatus.Add(opt.GetAttribute("selected").ToLower());
+                        selectOptionStatus.Add(selected);
                     }
                 }
             }
@@ -3813,8 +3813,8 @@ namespace Pelranix.BelteDex
             }
 
             // プロセスの取得
-            global::BelteDex.部品.BelteDexProcess pbp = new global::BelteDex.部品.BelteDexProcess();
-            List<global::BelteDex.部品.BelteDexProcessData> taskCandidates = pbp.GetProcessList();
+            global::BelteDex.部品.BelteDexProcess belteDexProcess = new global::BelteDex.部品.BelteDexProcess();
+            List<global::BelteDex.部品.BelteDexProcessData> taskCandidates = belteDexProcess.GetProcessList();
             foreach (global::BelteDex.部品.BelteDexProcessData taskCandidate in taskCandidates)
             {
                 taskCandidateList.Add(taskCandidate);
@@ -4606,11 +4606,6 @@ namespace Pelranix.BelteDex
             this.pelranixCurW = (int)(element.Document.ActiveElement.OffsetRectangle.Width * dZoomRate);
             this.pelranixCurH = (int)(element.Document.ActiveElement.OffsetRectangle.Height * dZoomRate);
             petecur.MoveCurWin(this.pelranixCurX + this.pelranixScrX, this.pelranixCurY + this.pelranixScrY, this.pelranixCurW, this.pelranixCurH);
-
-            string s = "webBrowserCurWin::";
-            s = String.Format(s + "Scroll(Left={0}, Top={1}) ", hc[0].ScrollLeft, hc[0].ScrollTop);
-            s = s + String.Format("Scr({0},{1})/Cur({2},{3}) ", pelranixScrX, pelranixScrY, pelranixCurX, pelranixCurY);
-            s = s + String.Format("Cur(Width={0} Higth={1})", pelranixCurW, pelranixCurH);
         }
 
         /// <summary>
