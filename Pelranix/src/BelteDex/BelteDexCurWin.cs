@@ -108,7 +108,7 @@ namespace BelteDex
             e.Graphics.FillRectangle(bgb, rect);
             bgb.Dispose();
 
-            Color c = Color.FromArgb(255, 0, 255);
+            Color c;
             // When hidden the edges are drawn black too, so the whole window turns transparent
             // without being closed.
             if (_VisibleFlag){
@@ -154,7 +154,7 @@ namespace BelteDex
                 System.Windows.Forms.CreateParams thisCP = base.CreateParams;
                 // Replaces the whole style with WS_VISIBLE only, so the window has no caption or
                 // frame.
-                thisCP.Style = unchecked((int)0x10000000);
+                thisCP.Style = 0x10000000;
                 // WS_EX_LAYERED lets the colour key work; WS_EX_TRANSPARENT passes mouse clicks
                 // through to the window below.
                 thisCP.ExStyle = 0x00080000 | 0x00000020;

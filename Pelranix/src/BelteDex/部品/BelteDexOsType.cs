@@ -20,7 +20,7 @@ namespace BelteDex.部品 {
 
 	  private int ostype;
 
-      // ---- Constractor ---- //
+      // ---- Constructor ---- //
 
       /// <summary>
       /// コンストラクタです。
@@ -30,7 +30,7 @@ namespace BelteDex.部品 {
 	    this.ostype = PelranixGetOsType();
       }
 
-	  public bool IsBeforeXP(){
+	  public bool IsBeforeVista(){
 		// Unknown systems get WINUNSUP (4), which is below WINVISTA, so they count as before
 		// Vista.
 		if (ostype < WINVISTA){

@@ -15,7 +15,7 @@ namespace Pelranix.BelteDex.parts
         /// </summary>
         private const string FONTSIZE_MARK   = "＊";
         private const string FONTSIZE_NOMARK = "　";
-        private enum FontSizeType { Huge = 0, Largest = 1, Large = 2, Midium = 3, Small = 4, Smallest = 5, Tiny = 6, Auto = 7 };
+        private enum FontSizeType { Huge = 0, Largest = 1, Large = 2, Medium = 3, Small = 4, Smallest = 5, Tiny = 6, Auto = 7 };
         /// <summary>
         /// Indexed by FontSizeType, so the order must match the enum and FontSizeStyle.
         /// </summary>
@@ -65,7 +65,7 @@ namespace Pelranix.BelteDex.parts
         public string[] DisplayItems()
         {
             // One slot per size from Min to Max plus one for Auto: 5 - 1 + 1 + 1 = 6 items.
-            string[] items = new string[(int)(BrowserFontSizeMax - BrowserFontSizeMin + 1 + 1)];
+            string[] items = new string[BrowserFontSizeMax - BrowserFontSizeMin + 1 + 1];
 
             // Auto always comes first, ahead of the ranged sizes.
             if (FontSizeType.Auto == BrowserFontSize)

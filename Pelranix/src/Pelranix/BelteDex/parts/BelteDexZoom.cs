@@ -33,13 +33,13 @@ namespace Pelranix.BelteDex.parts
             ConfigTemporary = BelteDexConfig.GetConfigBoolean(ConfBrowserZoomTemp, false);
 
             // Falls back to "100%" when no zoom is stored.
-            string fsizestring = BelteDexConfig.GetConfigString(ConfBrowserZoom, GetDefaultZoomString());
+            string sizestring = BelteDexConfig.GetConfigString(ConfBrowserZoom, GetDefaultZoomString());
 
             // Every zoom level is in range, so all ten appear in the menu.
             BrowserZoomMin = ZoomType.Zoom400;
             BrowserZoomMax = ZoomType.Zoom50;
             // Min and Max must be set before this call, because the lookup loops over that range.
-            SetZoomType(fsizestring);
+            SetZoomType(sizestring);
         }
         public bool ConfigSaveInfo
         {
